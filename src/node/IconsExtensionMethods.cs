@@ -1,0 +1,27 @@
+namespace com.sap.nw.nwbc.model.node
+{
+    public static class IconsExtensionMethods
+    {
+        /// <summary>
+        /// Return resources.Icons where native Uri has been converted to a normal string.
+        /// </summary>
+        public static Icons ToResIcons(this Icons icons)
+        {
+            Icons icon = new Icons();
+            // Entries without a Uri are dropped. The copies are rebuilt from the string and
+            // revalidated, so the previous validity flag is not kept.
+            foreach (NodeIconType type in icons.Keys)
+            {
+                NodeIconUri v = icons[type];
+                if (v.Uri != null)
+                {
+                    string u = v.Uri.ToString();
+                    NodeIconUri resIcon = new NodeIconUri(u, v.Type);
+                    icon[type] = resIcon;
+                }
+            }
+            return icon;
+
+        }
+    }
+}
