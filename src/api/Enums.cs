@@ -1,6 +1,7 @@
 using com.sap.nw.nwbc.model.api.runtime;
 using com.sap.nw.nwbc.util.trace;
 using com.sap.nw.nwbc.util;
+using BusinessLine = com.sap.nw.nwbc.model.runtime.BusinessLine;
 
 namespace com.sap.nw.nwbc.model.api
 {

@@ -5,11 +5,9 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using com.sap.nw.nwbc.model.api.runtime;
-using com.sap.nw.nwbc.model.api.internalutil;
 using System.Web.Script.Serialization;
 using System.Reflection;
 
-using com.sap.nw.nwbc.shell.runtime;
 
 using com.sap.nw.nwbc.util;
 using com.sap.nw.nwbc.util.trace;
@@ -204,8 +202,8 @@ namespace com.sap.nw.nwbc.model.api
                         }
                         else if (executor != null)
                         {
-                            nameValue = executor.Invoke(objPair, "get_name");
-                            valueValue = executor.Invoke(objPair, "get_value");
+                            nameValue = executor.Invoke(objPair, "get_name", null);
+                            valueValue = executor.Invoke(objPair, "get_value", null);
                         }
                         if (nameValue != null)
                         {

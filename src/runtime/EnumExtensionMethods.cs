@@ -109,12 +109,13 @@ namespace com.sap.nw.nwbc.model.runtime
         /// <returns></returns>
         public static EpcmNavMode Parse(this EpcmNavMode dummy, Object epcmMode)
         {
-            // Starts at 99 for null or other types. A failed string parse, however, leaves 0, not
-            // 99, because TryParse writes 0 on failure.
+            // Starts at 99 for null, other types and text that is no number.
             Int32 framework = 99;
             if (epcmMode is String)
             {
-                if (!Int32.TryParse((String)epcmMode, out framework))
+                if (Int32.TryParse((String)epcmMode, out Int32 parsed))
+                    framework = parsed;
+                else
                     Log.Warn("Conversion to EpcmNavMode failed: " + epcmMode);
             }
             else if (epcmMode is Int32)

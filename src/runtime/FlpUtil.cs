@@ -1,4 +1,3 @@
-using com.sap.nw.nwbc.model.controller;
 using com.sap.nw.nwbc.util;
 
 namespace com.sap.nw.nwbc.model.runtime

@@ -24,7 +24,7 @@ namespace com.sap.nw.nwbc.model.runtime {
             // Origin, and ToString returns that empty Origin.
             if (regex.IsMatch(flpVersionString)) {
                 _origin = flpVersionString;
-                Match m = regex.Match(flpVersionString);
+                System.Text.RegularExpressions.Match m = regex.Match(flpVersionString);
                 // Groups.Count counts every named group in the pattern whether or not it matched,
                 // so this check holds for any matching string.
                 if (m.Groups.Count >= 4) {

@@ -2,6 +2,7 @@ using System;
 using System.Security;
 using System.Threading.Tasks;
 using com.sap.nw.nwbc.model.node;
+using com.sap.nw.nwbc.model.query;
 
 namespace com.sap.nw.nwbc.model.runtime
 {

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using com.sap.nw.nwbc.util.trace;
 using com.sap.nw.nwbc.model.node;
 using com.sap.nw.nwbc.util;
+using com.sap.nw.nwbc.model.query;
 
 namespace com.sap.nw.nwbc.model.runtime
 {

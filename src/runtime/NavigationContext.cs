@@ -1,6 +1,7 @@
 using System;
 using com.sap.nw.nwbc.model.node;
 using com.sap.nw.nwbc.util;
+using com.sap.nw.nwbc.model.query;
 
 namespace com.sap.nw.nwbc.model.runtime
 {

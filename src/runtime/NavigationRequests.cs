@@ -2,6 +2,7 @@ using System;
 using System.Web.Script.Serialization;
 using com.sap.nw.nwbc.model.node;
 using com.sap.nw.nwbc.util;
+using com.sap.nw.nwbc.model.query;
 
 namespace com.sap.nw.nwbc.model.runtime
 {

@@ -1,8 +1,6 @@
 using System.Linq;
-using NwbcUtil;
 using System;
 using System.Collections.Concurrent;
-using System.Windows;
 
 namespace com.sap.nw.nwbc.model.runtime {
     /// <summary>
@@ -70,9 +68,9 @@ namespace com.sap.nw.nwbc.model.runtime {
             // Tooltips fall back to an empty string so callers can bind or display them without a
             // null check.
             ScriptingTooltip = sapGuiStatusBarInfo?.ScriptingStateTooltip ?? "";
-            // Without status bar info the scripting state is reported as Unknown rather than the
+            // Without status bar info the scripting state is reported as Disabled rather than the
             // enum default.
-            SapGuiScriptingState = sapGuiStatusBarInfo != null ? sapGuiStatusBarInfo.ScriptingState : SapGuiScriptingState.Unknown;
+            SapGuiScriptingState = sapGuiStatusBarInfo != null ? sapGuiStatusBarInfo.ScriptingState : SapGuiScriptingState.Disabled;
             // IsBelizeEnabled changes only when UsedDesign is present, so with no status bar info
             // or a null design it keeps its current value (false on a new instance); "Belize" and
             // "Quartz" match regardless of case, any other design sets it to false.

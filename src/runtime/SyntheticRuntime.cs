@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using com.sap.nw.nwbc.model.landscape;
 using com.sap.nw.nwbc.util.win32;
-using com.sap.nw.nwbc.model.core;
 using System.Threading.Tasks;
 using com.sap.nw.nwbc.model.api;
 using com.sap.nw.nwbc.translation.api;

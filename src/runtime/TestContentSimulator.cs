@@ -5,12 +5,10 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
-using com.sap.nw.nwbc.common;
 using com.sap.nw.nwbc.model.landscape;
 using com.sap.nw.nwbc.util;
 using com.sap.nw.nwbc.util.info;
 using com.sap.nw.nwbc.util.trace;
-using com.sap.sapgui.util;
 
 namespace com.sap.nw.nwbc.model.runtime
 {

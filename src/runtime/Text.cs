@@ -1,4 +1,3 @@
-using com.sap.nw.nwbc.util.threading;
 
 namespace com.sap.nw.nwbc.model.runtime {
     /// <summary>

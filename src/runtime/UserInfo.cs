@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using com.sap.nw.nwbc.api.exceptions;
 using com.sap.nw.nwbc.util;
 using com.sap.nw.nwbc.util.trace;
 

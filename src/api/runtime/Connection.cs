@@ -7,6 +7,8 @@ using com.sap.nw.nwbc.util;
 using com.sap.nw.nwbc.util.cookiestore;
 using com.sap.nw.nwbc.util.trace;
 using System.Threading.Tasks;
+using SncSsoLogonMode = com.sap.nw.nwbc.model.runtime.SncSsoLogonMode;
+using com.sap.nw.nwbc.browser_com.api.cookies;
 
 namespace com.sap.nw.nwbc.model.api.runtime
 {

@@ -12,7 +12,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
         /// </summary>
         /// <param name="eContentNode">structure enumerator</param>
         /// <returns>returns string value of structure</returns>
-        public static string GetString(ContentNode eContentNode)
+        public static string GetString(this ContentNode eContentNode)
         {
             // Values without a case give an empty string instead of throwing.
             var result = string.Empty;

@@ -1,5 +1,6 @@
 using com.sap.nw.nwbc.model.api.runtime;
 using com.sap.nw.nwbc.model.api.runtime.systeminfo;
+using SystemInfo = com.sap.nw.nwbc.model.runtime.SystemInfo;
 
 namespace com.sap.nw.nwbc.model.api.runtime
 {

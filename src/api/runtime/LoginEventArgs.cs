@@ -20,4 +20,9 @@ namespace com.sap.nw.nwbc.model.api.runtime
             get { return _status; }
         }
     }
+
+	/// <summary>
+	/// Handler signature for login events.
+	/// </summary>
+	public delegate void LoginEventHandler(object sender, LoginEventArgs e);
 }

@@ -121,7 +121,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             // context left its mode undefined, and an explicit context mode wins.
             get
             {
-                if (_node.NavigationMode == LsapiNavMode.Undefined && _navigationMode == LsapiNavMode.Undefined)
+                if (_node.NavigationMode == LsapiNavMode.NotSpecified && _navigationMode == LsapiNavMode.NotSpecified)
                 {                    
                     return LsapiNavMode.Existing;
                 }
@@ -133,7 +133,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 {
                     return _node.NavigationMode;
                 } 
-                else if (_node.NavigationMode != LsapiNavMode.Undefined && _navigationMode == LsapiNavMode.Undefined)
+                else if (_node.NavigationMode != LsapiNavMode.NotSpecified && _navigationMode == LsapiNavMode.NotSpecified)
                 {
                     return _node.NavigationMode;
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime;
+using ISessionContextEvents = com.sap.nw.nwbc.model.runtime.ISessionContextEvents;
 namespace com.sap.nw.nwbc.model.api.runtime
 {
     public abstract class Runtime : MarshalByRefObject

@@ -8,7 +8,6 @@ using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
 using com.sap.nw.nwbc.browser;
-using com.sap.nw.nwbc.browser.parser;
 using com.sap.nw.nwbc.util;
 using com.sap.nw.nwbc.util.trace;
 using com.sap.nw.nwbc.util.trace.ambit;

@@ -148,8 +148,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 {
                     _idleTimer = new IdleTimer();
                     if (
-                        _node.CanvAppType != api.CanvasAppType.BrowserURL &&
-                        _node.CanvAppType != api.CanvasAppType.Undefined &&
+                        _node.CanvAppType != CanvasAppType.BrowserURL &&
+                        _node.CanvAppType != CanvasAppType.Empty &&
                         _node.Id != ContentNode.IndexPage.GetString() &&
                         _node.Id != ContentNode.NewTabPage.GetString()
                         )

@@ -1,5 +1,6 @@
 using System;
 using com.sap.nw.nwbc.model.api.runtime.systeminfo;
+using SystemInfo = com.sap.nw.nwbc.model.runtime.SystemInfo;
 
 namespace com.sap.nw.nwbc.model.api.runtime
 {
@@ -23,7 +24,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
 
         /// <summary>
         /// Status bar values win only when an info object is given; without it scripting is
-        /// Disabled, Personas is NoPersonas, SNC and Belize are false and tooltips are empty.
+        /// Disabled, Personas is the enum default, SNC and Belize are false and tooltips are empty.
         /// </summary>
         public SystemInfoData(string client, string systemId, string language, string user, string sessioNr,
             string associatedServicePath = null, string fullBaseUrl = null, string fullHost = null,
@@ -43,7 +44,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             // Case-insensitive match on the design name; a null design gives false rather than
             // throwing.
             IsBelizeEnabled = sapGuiStatusBarInfo != null && sapGuiStatusBarInfo.UsedDesign?.ToUpperInvariant().Equals("BELIZE") == true;
-            IsPersonasEnabled = sapGuiStatusBarInfo != null ? sapGuiStatusBarInfo.PersonasValue : SapGuiScreenPersonasStates.NoPersonas;
+            IsPersonasEnabled = sapGuiStatusBarInfo != null ? sapGuiStatusBarInfo.PersonasValue : default;
             // SNC counts as enabled only in the Encrypted state.
             IsSncEnabled = sapGuiStatusBarInfo != null && (sapGuiStatusBarInfo.SncStateValue).Equals(SapGuiSncState.Encrypted);
             PersonasTooltip = sapGuiStatusBarInfo?.PersonasTooltip ?? "";

@@ -20,7 +20,7 @@ using com.sap.nw.nwbc.util.trace;
 using System.Xml;
 using System.Collections.Generic;
 using System.Net.Http;
-using com.sap.nw.nwbc.model.api.runtime.simulator;
+using TestContentSimulator = com.sap.nw.nwbc.model.runtime.TestContentSimulator;
 
 using NwbcException = com.sap.nw.nwbc.util.NwbcException;
 using WebUtilAmbit = com.sap.nw.nwbc.util.trace.ambit.Ambits.WebUtil;

@@ -2,6 +2,7 @@ using com.sap.nw.nwbc.extension_api.datacontext;
 using com.sap.nw.nwbc.model.runtime;
 using com.sap.nw.nwbc.model.windowexternal.api;
 using com.sap.nw.nwbc.util.trace;
+using Session = com.sap.nw.nwbc.model.api.runtime.Session;
 using System;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
@@ -117,11 +118,11 @@ namespace com.sap.nw.nwbc.model.api.windowexternal
 		[ComVisible(false)]
 		public async Task<bool> IsDirty()
 		{
-			// Reports not dirty when either API is missing. The local epcm check is awaited only
-			// if lsapi reports clean, because || short-circuits.
+			// Reports not dirty when either API is missing. The local epcm check runs only if
+			// lsapi reports clean, because || short-circuits.
 			if (lsapi != null && epcm != null)
 			{
-				return lsapi.isDirty() || await epcm.getLocalDirty();
+				return lsapi.isDirty() || epcm.getLocalDirty();
 			}
 			return false;
 		}

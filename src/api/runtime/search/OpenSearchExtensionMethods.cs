@@ -31,7 +31,7 @@ namespace com.sap.nw.nwbc.model.api.runtime.search
                     continue;
                 }
 
-                MutableNode searchNode = new MutableNode(connection);
+                MutableNode searchNode = new MutableNode(connection, null);
                 // Plain search items are always opened as browser URLs, whatever canvas type the
                 // provider uses.
                 searchNode.Change.CanvAppType = CanvasAppType.BrowserURL;

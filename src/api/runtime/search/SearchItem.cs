@@ -1,5 +1,4 @@
 using System;
-using com.sap.nw.nwbc.util.multithreading;
 using com.sap.nw.nwbc.util.trace;
 
 namespace com.sap.nw.nwbc.model.api.runtime.search

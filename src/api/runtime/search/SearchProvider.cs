@@ -8,7 +8,6 @@ using System.Net.Http;
 
 using com.sap.nw.nwbc.util;
 using com.sap.nw.nwbc.util.trace;
-using com.sap.nw.nwbc.util.common;
 
 namespace com.sap.nw.nwbc.model.api.runtime.search
 {

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
+using ISessionContextEvents = com.sap.nw.nwbc.model.runtime.ISessionContextEvents;
 
 namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using com.sap.nw.nwbc.model.api.api;
 using com.sap.nw.nwbc.model.api.runtime;
 using com.sap.nw.nwbc.util.trace;
-using com.sap.nw.nwbc.model.api.internalutil;
 using System.Runtime.InteropServices;
 
 namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
