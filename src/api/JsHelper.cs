@@ -287,8 +287,6 @@ namespace com.sap.nw.nwbc.model.api
                 Type type = jsObject.GetType();
                 if (type.IsCOMObject && type.IsMarshalByRef)
                 {
-                    // Because of the break at the end of the loop body, the loop stops after the
-                    // first name whose read succeeds. Names after it are not added to the result.
                     foreach (string item in names)
                     {
                         result.Add(item, null);
@@ -316,7 +314,6 @@ namespace com.sap.nw.nwbc.model.api
                                 item);
                             continue;
                         }
-                        break;
                     }
                 }
                 else if (jsObject is string)

@@ -318,10 +318,6 @@ namespace com.sap.nw.nwbc.model.runtime
                             Log.LogException(eex, "HttpRuntime -> ShellApi -> GetOptionalArgsFromJsObject -> try to invoke member with name: " + name);
                             continue;
                         }
-                        // Control reaches this break only after a property read succeeds, and it
-                        // leaves the loop at that point. Names after that first success are not
-                        // added to ret.
-                        break;
                     }
                 }
                 else
