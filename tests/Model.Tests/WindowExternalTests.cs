@@ -161,10 +161,9 @@ namespace Model.Tests
             var e = Assert.Throws<NotImplementedException>(() => epcm.raiseEventLocal("ns", "e", null, null, ref result));
             Assert.Equal("https://page.test/app", e.Message);
 
-            // MakeUnusable is internal and one-way (the Model build emits no InternalsVisibleTo).
-            const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
-            var unusable = typeof(WindowExternalAbstract).GetField("_unusable", hidden);
-            typeof(WindowExternalAbstract).GetMethod("MakeUnusable", hidden).Invoke(null, new object[] { "closed" });
+            // MakeUnusable is one-way: the flag is put back through reflection afterwards.
+            var unusable = typeof(WindowExternalAbstract).GetField("_unusable", BindingFlags.NonPublic | BindingFlags.Static);
+            WindowExternalAbstract.MakeUnusable("closed");
             try
             {
                 Assert.True(WindowExternalAbstract.Unusable);
