@@ -413,9 +413,8 @@ namespace com.sap.nw.nwbc.model.node
                 Log.Warn("Cannot update displayname, already set");
                 return;
             }
-            // Writes the field without setting _displayNameSet, so on a wrapping node the wrapped
-            // display name still wins.
             _displayName = title;
+            _displayNameSet = true;
             this.DetermineDisplayNameLater = false;
         }
 

@@ -418,8 +418,8 @@ namespace com.sap.nw.nwbc.model.node
                     {
                         try
                         {
-                            // consider query parameters which encode null as different.
-                            if (pair.Value.Equals(queryParams1[pair.Key]))
+                            // Numerically equal values count as equal, so "1" and "1.0" match.
+                            if (Convert.ToDecimal(pair.Value).Equals(Convert.ToDecimal(queryParams1[pair.Key])))
                             {
                                 continue;
                             }

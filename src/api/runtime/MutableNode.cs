@@ -355,9 +355,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 Log.Warn("Cannot update displayname, already set");
                 return;
             }
-            // Writes the field directly without setting _displayNameSet, so a wrapped node's name
-            // still wins over this title.
             _displayName = title;
+            _displayNameSet = true;
             DetermineDisplayNameLater = false;
         }
 

@@ -26,10 +26,10 @@ namespace com.sap.nw.nwbc.model.api.runtime
         /// <param name="type">icon type</param>
         public NodeIconUri(String iconUrl, NodeIconType type)
         {
-            // With a null URL the object keeps its defaults: Uri null, IsValid false, and Type
-            // left at LocallyDefined (0) rather than the passed type.
+            // With a null URL the object keeps Uri null and IsValid false, but takes the passed type.
             if (iconUrl == null)
             {
+                Type = type;
                 return;
             }
 
