@@ -90,14 +90,13 @@ namespace com.sap.nw.nwbc.model.api
 
         /// <summary>
         /// Finished can run more than once, and each call resets the end time and notifies the
-        /// handler again. When no handler is set, the end time is never recorded and ToString keeps
-        /// showing "(running)".
+        /// handler again, if one is set.
         /// </summary>
         public void Finished()
         {
+            _finished = DateTime.Now;
             if (__uiStatusHandlerHandler != null)
             {
-                _finished = DateTime.Now;
                 __uiStatusHandlerHandler.Finished(this);
             }
         }

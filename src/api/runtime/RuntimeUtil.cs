@@ -810,9 +810,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 }
 
                 int indexUiLanguage = longUrl.IndexOf("sap-ui-language=");
-                // Unlike the checks above, a match at index 0 is skipped; 18 characters keep
-                // "sap-ui-language=" plus two letters.
-                if (indexUiLanguage > 0)
+                // 18 characters keep "sap-ui-language=" plus two letters.
+                if (indexUiLanguage >= 0)
                 {
                     var sapUiLanguage = longUrl.Substring(indexUiLanguage, 18);
                     AddUrlParameter(ref url, sapUiLanguage);
