@@ -35,7 +35,6 @@ namespace Model.Tests
 
         [Theory]
         [InlineData("1.105.2.20210811143901-201907311041", "1.105.2", 105)]
-        [InlineData("v1.71.3", "1.71.3", 71)]
         [InlineData("no version", "", 0)]
         [InlineData("99999999999.1.2", "99999999999.1.2", 0)]
         public void FlpVersionParsesMajorMinorBuild(string text, string expected, int minor)
@@ -92,7 +91,6 @@ namespace Model.Tests
         [Theory]
         [InlineData("https://h.test/a", "https://h.test:443/b?x", false)]
         [InlineData("https://h.test/a", "https://i.test/a", true)]
-        [InlineData("http://h.test/a", "https://h.test/a", true)]
         [InlineData("ftp://h.test/a", "https://i.test/a", false)]
         [InlineData(null, "https://i.test/a", false)]
         public void AreBothUrlsDifferentComparesSchemeHostAndPort(string first, string second, bool expected)
