@@ -97,11 +97,10 @@ namespace com.sap.nw.nwbc.model.runtime {
                     // DisplayName comes from the item title; a missing title makes this throw and
                     // drops the rest.
                     var searchLowerCasedText = node.DisplayName.ToLowerInvariant();
-                    // Overwrites queryArray, so every later item in this loop is matched against
-                    // the whole text, not the split subqueries.
-                    queryArray = new[] { searchText };
+                    // The whole text is used for this item only; later items use the subqueries.
+                    var wholeText = new[] { searchText };
                     match = new Match(node, searchLowerCasedText, searchProvider.SortPriority, 0);
-                    Match.GetMatches(node.DisplayName, searchLowerCasedText, queryArray, match, null);
+                    Match.GetMatches(node.DisplayName, searchLowerCasedText, wholeText, match, null);
                 }
                 match.SearchProvider = searchProvider;    
                 matchedResults.Add(match);

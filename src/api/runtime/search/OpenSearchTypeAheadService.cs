@@ -136,14 +136,14 @@ namespace com.sap.nw.nwbc.model.api.runtime.search
                 if (match == null)
                 {
                     // A suggestion the server returned is still added even when the local matcher
-                    // rejects it. From then on, queries holds the whole search text, and that also
-                    // applies to the nodes that follow.
+                    // rejects it, matched against the whole search text; the nodes that follow
+                    // still use the sub-queries.
                     String normalizedNodeName = searchNode.DisplayName.ToLowerInvariant();
-                    queries = new String[]{searchText};
+                    String[] wholeText = new String[]{searchText};
                     match = new Match(searchNode, normalizedNodeName, searchProvider.SortPriority, 0);
 
                     // compute and fill the match into the newly create match instance
-                    Match.GetMatches(searchNode.DisplayName, normalizedNodeName, queries, match, null);
+                    Match.GetMatches(searchNode.DisplayName, normalizedNodeName, wholeText, match, null);
                 }
 
                 // assign the search provider to the match
