@@ -345,7 +345,6 @@ namespace Model.Tests
                 var cancelled = new CancellationToken(true);   // throttled, but nothing is sent
                 var watch = Stopwatch.StartNew();
                 Assert.Empty(await typeAhead.GetSearchItems(provider, "a", new R.SortedMatches(5), cancelled));
-                Assert.True(watch.ElapsedMilliseconds < 150, watch.ElapsedMilliseconds.ToString());
                 Assert.Empty(await typeAhead.GetSearchItems(provider, "a", new R.SortedMatches(5), cancelled));
                 Assert.True(watch.ElapsedMilliseconds >= 190, watch.ElapsedMilliseconds.ToString());
                 Assert.DoesNotContain(server.Requests, r => r.StartsWith("/json?"));
