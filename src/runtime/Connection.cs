@@ -237,7 +237,7 @@ namespace com.sap.nw.nwbc.model.runtime
         /// Additionally, notification events are provided, then the state is changed.
         /// </summary>
         /// <code>{state = online: {host: server} rfc_dest: conn}</code>
-        public virtual ConnectionStatus Status { get => _status; protected internal set => SetStatus(value.State); }
+        public virtual ConnectionStatus Status { get => _status; protected internal set { SetStatus(value.State); _status = value; } }
 
         public void SetStatus(ConnectionState state)
         {

@@ -45,7 +45,7 @@ namespace com.sap.nw.nwbc.model.runtime
                 _logonChoiseBits.Set(SNC_LOGON_WITH_SSO, true);
                 _logonChoiseBits.Set(SNC_LOGON_WITHOUT_SSO, true);
             }
-            else if (HideSncnoSsoMenu || sncActivated)
+            else if (HideSncnoSsoMenu || !sncActivated)
             {
                 _logonChoiseBits.Set(SNC_LOGON_WITH_SSO, false);
                 _logonChoiseBits.Set(SNC_LOGON_WITHOUT_SSO, false);

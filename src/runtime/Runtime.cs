@@ -169,7 +169,7 @@ namespace com.sap.nw.nwbc.model.runtime
         /// <returns>A new connection object.</returns>
         public virtual Connection CreateTemporaryConnection(Uri uri, string user, string language, string abapClient, ConnectionType type, string systemId = null)
         {
-            ILandscapeService ls = CreateTempLandscapeService(uri, user, language, abapClient, type, null, true);
+            ILandscapeService ls = CreateTempLandscapeService(uri, user, language, abapClient, type, systemId, true);
 
             Connection connection = CreateConnection(ls);
             connection.IsTemporaryConnection = true;

@@ -192,7 +192,7 @@ namespace com.sap.nw.nwbc.model.runtime
     public class SupportBitsException : Exception
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public SupportBitsException(string description) {
+        public SupportBitsException(string description) : base(description) {
 
             Log.Error("\r\n" + description + "\r\n");
         }

@@ -22,8 +22,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
             : base(name, runtime)
         {
 
-            // A null landscape service leaves any value set by the base constructor in place, and
-            // then Name returns null.
+            // A null landscape service leaves the name given to the base constructor in place, and
+            // Name returns it.
             if (landscapeService != null)
             {
                 LandscapeService = landscapeService;
@@ -39,7 +39,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             {
                 if (LandscapeService == null)
                 {
-                    return null; 
+                    return base.Name;
                 }
                 return LandscapeService.Name;
             }
