@@ -348,10 +348,9 @@ namespace com.sap.nw.nwbc.model.runtime
                 return null;
             foreach (var response in responses)
             {
-                // Only the URL and request data are lower-cased, not the registered key, so keys
-                // must be lower case to match. Dictionary order decides which entry wins when
-                // several keys match.
-                if (contentKey.ToLowerInvariant().Contains(response.Key) || (requestData.IsSet() && requestData.ToLowerInvariant().Contains(response.Key)))
+                // The URL, the request data and the registered key are compared lower-cased.
+                // Dictionary order decides which entry wins when several keys match.
+                if (contentKey.ToLowerInvariant().Contains(response.Key.ToLowerInvariant()) || (requestData.IsSet() && requestData.ToLowerInvariant().Contains(response.Key.ToLowerInvariant())))
                 {
                     return responses[response.Key];
                 }

@@ -254,7 +254,7 @@ namespace com.sap.nw.nwbc.model.runtime
 								response.StatusCode == HttpStatusCode.Found ||
 								response.StatusCode == HttpStatusCode.TemporaryRedirect ||
 								response.StatusCode == HttpStatusCode.MovedPermanently ||
-								response.StatusCode == HttpStatusCode.MovedPermanently)
+								response.StatusCode == HttpStatusCode.SeeOther)
 							{
 								if (response.Cookies != null && response.Cookies.Count > 0)
 								{
@@ -266,7 +266,7 @@ namespace com.sap.nw.nwbc.model.runtime
 								repeatWithRedirect = response.StatusCode == HttpStatusCode.Found ||
 									response.StatusCode == HttpStatusCode.TemporaryRedirect ||
 									response.StatusCode == HttpStatusCode.MovedPermanently ||
-									response.StatusCode == HttpStatusCode.MovedPermanently;
+									response.StatusCode == HttpStatusCode.SeeOther;
 								// Remembered before uri is replaced, so the downgrade check below
 								// compares the old scheme with the new one.
 								bool wasHttps = uri.Scheme.Equals("https");
@@ -278,7 +278,7 @@ namespace com.sap.nw.nwbc.model.runtime
 									Uri.TryCreate(redirectedUrl, UriKind.Relative, out relativeUrl);
 									if (relativeUrl != null && !relativeUrl.IsAbsoluteUri)
 									{
-										Uri absoluteRedirectedUri = new Uri(response.ResponseUri.AbsoluteUri.Replace(response.ResponseUri.AbsolutePath, redirectedUrl));
+										Uri absoluteRedirectedUri = new Uri(response.ResponseUri, redirectedUrl);
 										redirectedUrl = absoluteRedirectedUri.OriginalString;
 									}
 								}
@@ -558,8 +558,8 @@ namespace com.sap.nw.nwbc.model.runtime
 		}
 
 		/// <summary>
-		/// Keeps every cookie whose value, after trimming and lowercasing, does not start with
-		/// "sap-contextid". The test is made on the value, not the name. A null input gives null.
+		/// Keeps every cookie whose name, after trimming and lowercasing, does not start with
+		/// "sap-contextid". A null input gives null.
 		/// </summary>
 		private static CookieCollection HackToDoFilterSapConetxtId(IEnumerable<Cookie> cookies)
 		{
@@ -568,7 +568,7 @@ namespace com.sap.nw.nwbc.model.runtime
 			{
 				foreach (var cookie in cookies)
 				{
-					if (!cookie.Value.Trim().ToLowerInvariant().StartsWith("sap-contextid"))
+					if (!cookie.Name.Trim().ToLowerInvariant().StartsWith("sap-contextid"))
 					{
 						cookieCollection.Add(cookie);
 					}
@@ -689,8 +689,8 @@ namespace com.sap.nw.nwbc.model.runtime
 			if (UseWinHttpForProxyDetection)
 			{
 				var proxy = request.Proxy;
-				// The WinHttp result is used only when CheckProxyAgainstWinHttp returns false.
-				if (!WinHttpProxyHelper.CheckProxyAgainstWinHttp(url, ref proxy))
+				// The WinHttp result is used when CheckProxyAgainstWinHttp changed the proxy.
+				if (WinHttpProxyHelper.CheckProxyAgainstWinHttp(url, ref proxy))
 				{
 					request.Proxy = proxy;
 				}

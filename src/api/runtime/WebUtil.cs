@@ -321,14 +321,13 @@ namespace com.sap.nw.nwbc.model.api.runtime
                     {
                         if (response != null)
                         {
-                            // HttpStatusCode.MovedPermanently appears twice in this check.
-                            // SeeOther and PermanentRedirect are not listed, so those statuses
-                            // neither update cookies nor redirect.
+                            // PermanentRedirect is not listed, so it neither updates cookies
+                            // nor redirects.
                             if (response.StatusCode == HttpStatusCode.OK ||
                                 response.StatusCode == HttpStatusCode.Found ||
                                 response.StatusCode == HttpStatusCode.TemporaryRedirect ||
                                 response.StatusCode == HttpStatusCode.MovedPermanently ||
-                                response.StatusCode == HttpStatusCode.MovedPermanently)
+                                response.StatusCode == HttpStatusCode.SeeOther)
                             {
                                 if (connection != null)
                                 {
@@ -342,7 +341,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                                 redirect = response.StatusCode == HttpStatusCode.Found || // We've got a redirect
                                            response.StatusCode == HttpStatusCode.TemporaryRedirect ||
                                            response.StatusCode == HttpStatusCode.MovedPermanently ||
-                                           response.StatusCode == HttpStatusCode.MovedPermanently;
+                                           response.StatusCode == HttpStatusCode.SeeOther;
                                 var httpsProtocol = uri.Scheme.Equals("https");
                                 if (location != null)
                                 {
@@ -351,7 +350,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                                     if (uriCheck != null && !uriCheck.IsAbsoluteUri)
                                     {
                                         // Workaround for lowercase/uppercase API --> invesitgate later, maybe caused by ICM
-                                        var uriWorkaround = new Uri(response.ResponseUri.AbsoluteUri.Replace(response.ResponseUri.AbsolutePath, location));
+                                        var uriWorkaround = new Uri(response.ResponseUri, location);
                                         location = uriWorkaround.OriginalString;
                                     }
                                 }
@@ -637,8 +636,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
 
         /// <summary>
         /// The result is null only when the input is null, and an empty collection otherwise. The
-        /// filter matches cookies by the start of their value, not their name, case-insensitively
-        /// after trimming.
+        /// filter matches cookies by the start of their name, case-insensitively after trimming.
         /// </summary>
         private static CookieCollection HackToDoFilterSapConetxtId(IEnumerable<Cookie> cookies)
         {
@@ -647,7 +645,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             {
                 foreach (var cookie in cookies)
                 {
-                    if (!cookie.Value.Trim().ToLowerInvariant().StartsWith("sap-contextid"))
+                    if (!cookie.Name.Trim().ToLowerInvariant().StartsWith("sap-contextid"))
                     {
                         collection.Add(cookie);
                     }
