@@ -56,13 +56,93 @@ namespace com.sap.nw.nwbc.util
         /// <summary>
         /// Sends the request. A reply of any status is returned as it is; a timeout, a cancellation
         /// or a failure to reach the server gives a response whose <see cref="WinInetHttpResponse.AbortReason"/> says why.
+        /// Without <c>INTERNET_FLAG_NO_AUTO_REDIRECT</c> redirects are followed here, cookies kept
+        /// across the hops; one from HTTPS to HTTP only with <paramref name="allowProtocolSwitch"/>.
         /// </summary>
         public async Task<WinInetHttpResponse> SendAsync(int timeout, bool syncCookiesBeforeSend, bool addResponseCookiesToStore, bool notMandatory,
             bool allowProtocolSwitch, CancellationToken? cancellation, bool? ignoreCertificateIssues)
         {
-            var request = (HttpWebRequest)WebRequest.Create(Uri);
-            request.Method = Method;
-            request.AllowAutoRedirect = !Flags.Contains(Native.InetRequestFlags.INTERNET_FLAG_NO_AUTO_REDIRECT);
+            var token = cancellation ?? CancellationToken.None;
+            var cookieJar = new CookieContainer();
+            Uri uri = Uri;
+            string method = Method;
+            byte[] postBody = PostBody;
+            for (int hop = 0; ; hop++)
+            {
+                if (syncCookiesBeforeSend)
+                    foreach (var cookie in CookieHandler.Instance.GetInternalCookieStore().GetCookiesForUrl(uri))
+                        cookieJar.Add(cookie);
+                var request = CreateRequest(uri, method, timeout, ignoreCertificateIssues, cookieJar);
+                HttpWebResponse response;
+                using (token.Register(request.Abort))
+                using (var timer = new Timer(_ => request.Abort(), null, timeout > 0 ? timeout : Timeout.Infinite, Timeout.Infinite))
+                {
+                    try
+                    {
+                        if (postBody != null)
+                        {
+                            request.ContentLength = postBody.Length;
+                            using (var stream = await request.GetRequestStreamAsync().ConfigureAwait(false))
+                                await stream.WriteAsync(postBody, 0, postBody.Length).ConfigureAwait(false);
+                        }
+                        response = (HttpWebResponse)await request.GetResponseAsync().ConfigureAwait(false);
+                    }
+                    catch (WebException e) when (e.Response is HttpWebResponse errorResponse)
+                    {
+                        response = errorResponse;
+                    }
+                    catch (WebException e)
+                    {
+                        string reason = token.IsCancellationRequested ? "cancelled"
+                            : e.Status == WebExceptionStatus.Timeout || e.Status == WebExceptionStatus.RequestCanceled ? "timeout after " + timeout + " ms"
+                            : e.Status + ": " + e.Message;
+                        return Aborted(reason);
+                    }
+                }
+
+                using (response)
+                {
+                    if (addResponseCookiesToStore && response.Cookies.Count > 0)
+                        CookieHandler.Instance.Add(this, uri, response.Cookies);
+                    int status = (int)response.StatusCode;
+                    string location = response.Headers[HttpResponseHeader.Location];
+                    if (!Flags.Contains(Native.InetRequestFlags.INTERNET_FLAG_NO_AUTO_REDIRECT) && location != null && hop < MaxRedirects
+                        && (status == 301 || status == 302 || status == 303 || status == 307 || status == 308))
+                    {
+                        var target = new Uri(uri, location);
+                        if (!allowProtocolSwitch && uri.Scheme == Uri.UriSchemeHttps && target.Scheme == Uri.UriSchemeHttp)
+                            return Aborted("redirect from HTTPS to HTTP not allowed: " + target);
+                        // As browsers do: a 303, and a 301 or 302 after a POST, go on as GET without a body.
+                        if (status == 303 || (status < 303 && method == HttpRequestMethods.POST))
+                        {
+                            method = HttpRequestMethods.GET;
+                            postBody = null;
+                        }
+                        uri = target;
+                        continue;
+                    }
+
+                    var body = new MemoryStream();
+                    using (var stream = response.GetResponseStream())
+                        await stream.CopyToAsync(body).ConfigureAwait(false);
+                    string setCookie = response.Headers[HttpResponseHeader.SetCookie];
+                    var cookies = response.Cookies.Cast<Cookie>().Select(c => new CookieData(c, setCookie)).ToList();
+                    return new WinInetHttpResponse(response.StatusCode, response.Headers, body.ToArray(), cookies, null);
+                }
+            }
+        }
+
+        /// <summary>As many hops as HttpWebRequest follows by default.</summary>
+        private const int MaxRedirects = 50;
+
+        private static WinInetHttpResponse Aborted(string reason)
+            => new WinInetHttpResponse(HttpStatusCode.BadRequest, new WebHeaderCollection(), new byte[0], new List<CookieData>(), reason);
+
+        private HttpWebRequest CreateRequest(Uri uri, string method, int timeout, bool? ignoreCertificateIssues, CookieContainer cookieJar)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(uri);
+            request.Method = method;
+            request.AllowAutoRedirect = false;
             request.KeepAlive = true;
             if (Flags.Contains(Native.InetRequestFlags.INTERNET_FLAG_NO_CACHE_WRITE) || Flags.Contains(Native.InetRequestFlags.INTERNET_FLAG_PRAGMA_NOCACHE))
                 request.CachePolicy = new RequestCachePolicy(RequestCacheLevel.NoCacheNoStore);
@@ -73,51 +153,10 @@ namespace com.sap.nw.nwbc.util
             if (ignoreCertificateIssues == true)
                 request.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
             request.ClientCertificates = WinHttpProxyHelper.ClientCertificates;
-            request.CookieContainer = syncCookiesBeforeSend
-                ? CookieHandler.Instance.GetInternalCookieStore().GetCookiesForUrlAsContainer(Uri)
-                : new CookieContainer();
+            request.CookieContainer = cookieJar;
             foreach (string name in Headers)
                 SetHeader(request, name, Headers[name]);
-
-            var token = cancellation ?? CancellationToken.None;
-            using (token.Register(request.Abort))
-            using (var timer = new Timer(_ => request.Abort(), null, timeout > 0 ? timeout : Timeout.Infinite, Timeout.Infinite))
-            {
-                HttpWebResponse response;
-                try
-                {
-                    if (PostBody != null)
-                    {
-                        request.ContentLength = PostBody.Length;
-                        using (var stream = await request.GetRequestStreamAsync().ConfigureAwait(false))
-                            await stream.WriteAsync(PostBody, 0, PostBody.Length).ConfigureAwait(false);
-                    }
-                    response = (HttpWebResponse)await request.GetResponseAsync().ConfigureAwait(false);
-                }
-                catch (WebException e) when (e.Response is HttpWebResponse errorResponse)
-                {
-                    response = errorResponse;
-                }
-                catch (WebException e)
-                {
-                    string reason = token.IsCancellationRequested ? "cancelled"
-                        : e.Status == WebExceptionStatus.Timeout || e.Status == WebExceptionStatus.RequestCanceled ? "timeout after " + timeout + " ms"
-                        : e.Status + ": " + e.Message;
-                    return new WinInetHttpResponse(HttpStatusCode.BadRequest, new WebHeaderCollection(), new byte[0], new List<CookieData>(), reason);
-                }
-
-                using (response)
-                {
-                    var body = new MemoryStream();
-                    using (var stream = response.GetResponseStream())
-                        await stream.CopyToAsync(body).ConfigureAwait(false);
-                    string setCookie = response.Headers[HttpResponseHeader.SetCookie];
-                    var cookies = response.Cookies.Cast<Cookie>().Select(c => new CookieData(c, setCookie)).ToList();
-                    if (addResponseCookiesToStore && response.Cookies.Count > 0)
-                        CookieHandler.Instance.Add(this, Uri, response.Cookies);
-                    return new WinInetHttpResponse(response.StatusCode, response.Headers, body.ToArray(), cookies, null);
-                }
-            }
+            return request;
         }
 
         private static void SetHeader(HttpWebRequest request, string name, string value)

@@ -1147,10 +1147,9 @@ namespace com.sap.nw.nwbc.model.runtime
 						{
 							Log<AmbitWebUtil>.Verbose($"Response for URL '{uri}' redirects to '{redirectUrl}'.");
 							Uri redirectUri = null;
-							if (!Uri.TryCreate(redirectUrl, UriKind.Absolute, out redirectUri))
-							{
-								Uri.TryCreate(uri, redirectUrl, out redirectUri);
-							}
+							// Resolved against the request URI, which keeps an absolute Location as it is
+							// (Mono takes a rooted path such as "/x" for an absolute file URI on its own).
+							Uri.TryCreate(uri, redirectUrl, out redirectUri);
 
 							if (redirectUri != null)
 							{

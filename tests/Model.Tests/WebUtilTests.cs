@@ -1,0 +1,300 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading.Tasks;
+using com.sap.nw.nwbc.model.node;
+using com.sap.nw.nwbc.model.runtime;
+using com.sap.nw.nwbc.util;
+using com.sap.nw.nwbc.util.cache;
+using Xunit;
+using Api = com.sap.nw.nwbc.model.api.runtime;
+
+namespace Model.Tests
+{
+    /// <summary>An HTTP server on 127.0.0.1 at a free port, answering with the given handler.</summary>
+    internal sealed class LoopbackServer : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+
+        public LoopbackServer(Action<HttpListenerContext> handler)
+        {
+            Port = FreePort();
+            _listener.Prefixes.Add(Url);
+            _listener.Start();
+            Task.Run(async () =>
+            {
+                while (_listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = await _listener.GetContextAsync(); }
+                    catch (Exception) { return; }
+                    _ = Task.Run(() =>
+                    {
+                        try { handler(context); } finally { try { context.Response.Close(); } catch (Exception) { } }
+                    });
+                }
+            });
+        }
+
+        public int Port { get; }
+        public string Url => "http://127.0.0.1:" + Port + "/";
+
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        public static void Write(HttpListenerContext context, string text, int status = 200)
+        {
+            context.Response.StatusCode = status;
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+        }
+
+        public static void Redirect(HttpListenerContext context, int status, string location)
+        {
+            context.Response.StatusCode = status;
+            context.Response.AddHeader("Location", location);
+        }
+
+        public void Dispose()
+        {
+            _listener.Stop();
+            _listener.Close();
+        }
+    }
+
+    /// <summary>What both WebUtil copies' ResponseData give, read at once.</summary>
+    internal class Reply
+    {
+        public HttpStatusCode Status;
+        public bool Ok;
+        public string Content;
+        public DateTime? LastModified;
+        public List<CookieData> Cookies;
+        public string AbortReason;
+
+        public static Reply Of(WebUtil.ResponseData r)
+        {
+            using (r)
+                return new Reply { Status = r.StatusCode, Ok = r.IsSuccessful, Content = r.ContentString, LastModified = r.LastModified, Cookies = r.Cookies, AbortReason = r.AbortReason };
+        }
+
+        public static Reply Of(Api.WebUtil.ResponseData r)
+        {
+            using (r)
+                return new Reply { Status = r.StatusCode, Ok = r.IsSuccessful, Content = r.ContentString, LastModified = r.LastModified, Cookies = r.Cookies, AbortReason = r.AbortReason };
+        }
+
+        public delegate Task<Reply> Sender(string url, string method = "GET", string data = null, int timeout = 120000);
+
+        /// <summary>SendHttpRequest and SendHttpRequestAsync of both WebUtil copies.</summary>
+        public static IEnumerable<KeyValuePair<string, Sender>> Senders()
+        {
+            yield return new KeyValuePair<string, Sender>("runtime sync", (u, m, d, t) => Task.Run(() => Of(WebUtil.SendHttpRequest(u, null, m, requestData: d, requestTimeout: t))));
+            yield return new KeyValuePair<string, Sender>("runtime async", async (u, m, d, t) => Of(await WebUtil.SendHttpRequestAsync(u, null, m, requestData: d, requestTimeout: t)));
+            yield return new KeyValuePair<string, Sender>("api sync", (u, m, d, t) => Task.Run(() => Of(Api.WebUtil.SendHttpRequest(u, null, m, requestData: d, requestTimeout: t))));
+            yield return new KeyValuePair<string, Sender>("api async", async (u, m, d, t) => Of(await Api.WebUtil.SendHttpRequestAsync(u, null, m, requestData: d, requestTimeout: t)));
+        }
+    }
+
+    /// <summary>Plays the shell's callback interface: answers the shortcut session and records the calls.</summary>
+    internal class ShellFake<T> : RealProxy
+    {
+        public readonly List<IMethodCallMessage> Calls = new List<IMethodCallMessage>();
+        public readonly object Session = new object();
+        public string ShortcutContent;
+
+        public ShellFake() : base(typeof(T)) { }
+
+        public T Instance => (T)GetTransparentProxy();
+
+        public override IMessage Invoke(IMessage msg)
+        {
+            var call = (IMethodCallMessage)msg;
+            Calls.Add(call);
+            if (call.MethodName == "GetSapGuiShortCutSession")
+            {
+                ShortcutContent = File.ReadAllText((string)call.Args[0]);
+                return new ReturnMessage(Session, null, 0, call.LogicalCallContext, call);
+            }
+            return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+        }
+    }
+
+    [Collection("global state")]
+    public class WebUtilTests : IDisposable
+    {
+        private readonly bool _useWinInet = WebUtil.UseWinInet;
+        private readonly bool _apiUseWinInet = Api.WebUtil.UseWinInet;
+
+        public void Dispose()
+        {
+            WebUtil.UseWinInet = _useWinInet;
+            Api.WebUtil.UseWinInet = _apiUseWinInet;
+        }
+
+        private static void UseWinInet(bool value) => WebUtil.UseWinInet = Api.WebUtil.UseWinInet = value;
+
+        private static LoopbackServer Backend() => new LoopbackServer(c =>
+        {
+            string path = c.Request.Url.AbsolutePath;
+            string tag = c.Request.QueryString["tag"];
+            switch (path)
+            {
+                case "/get":
+                    c.Response.AddHeader("Last-Modified", "Tue, 02 Jan 2024 03:04:05 GMT");
+                    LoopbackServer.Write(c, "hello");
+                    break;
+                case "/echo":
+                    LoopbackServer.Write(c, c.Request.HttpMethod + " " + c.Request.Url.Query + new StreamReader(c.Request.InputStream).ReadToEnd());
+                    break;
+                case "/gz":
+                    var zipped = new MemoryStream();
+                    using (var gzip = new GZipStream(zipped, CompressionMode.Compress))
+                        gzip.Write(Encoding.UTF8.GetBytes("unzipped"), 0, 8);
+                    c.Response.AddHeader("Content-Encoding", "gzip");
+                    c.Response.OutputStream.Write(zipped.ToArray(), 0, zipped.ToArray().Length);
+                    break;
+                // the hops: a relative Location, a rooted one, an absolute one, each status once
+                case "/h/301":
+                    c.Response.AppendCookie(new Cookie("hop" + tag, "1", "/"));
+                    LoopbackServer.Redirect(c, 301, "302?tag=" + tag);
+                    break;
+                case "/h/302": LoopbackServer.Redirect(c, 302, "/h/303?tag=" + tag); break;
+                case "/h/303": LoopbackServer.Redirect(c, 303, "http://127.0.0.1:" + c.Request.Url.Port + "/h/307?tag=" + tag); break;
+                case "/h/307": LoopbackServer.Redirect(c, 307, "final?tag=" + tag); break;
+                case "/h/final":
+                    c.Response.AppendCookie(new Cookie("fin" + tag, "2", "/"));
+                    LoopbackServer.Write(c, "cookies: " + c.Request.Headers["Cookie"]);
+                    break;
+                case "/auth": LoopbackServer.Write(c, "login", 401); break;
+                case "/slow": Task.Delay(3000).Wait(); LoopbackServer.Write(c, "late"); break;
+                default: LoopbackServer.Write(c, "no", 404); break;
+            }
+        });
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task SendHttpRequestGetsPostsFollowsRedirectsAndUnzips(bool useWinInet)
+        {
+            UseWinInet(useWinInet);
+            using (var server = Backend())
+            {
+                foreach (var sender in Reply.Senders())
+                {
+                    var get = await sender.Value(server.Url + "get");
+                    Assert.Equal(HttpStatusCode.OK, get.Status);
+                    Assert.True(get.Ok);
+                    Assert.Equal("hello", get.Content);
+                    Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc), get.LastModified.Value.ToUniversalTime());
+
+                    Assert.Equal("POST a=1", (await sender.Value(server.Url + "echo", "POST", "a=1")).Content);
+                    string longQuery = "q=" + new string('x', 2100);
+                    Assert.Equal("POST " + longQuery, (await sender.Value(server.Url + "echo?" + longQuery)).Content);
+                    Assert.Equal("unzipped", (await sender.Value(server.Url + "gz")).Content);
+
+                    string tag = Guid.NewGuid().ToString("N");
+                    var hops = await sender.Value(server.Url + "h/301?tag=" + tag);
+                    Assert.True(hops.Ok, sender.Key);
+                    Assert.StartsWith("cookies: ", hops.Content);
+                    // the older copy's own HttpWebRequest path stores hop cookies only through a connection
+                    if (useWinInet || sender.Key.StartsWith("runtime"))
+                        Assert.Contains("hop" + tag + "=1", hops.Content);
+                    if (useWinInet)
+                        Assert.Contains(hops.Cookies, c => c.Cookie.Name == "fin" + tag);
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task ErrorStatusUnreachablePortAndTimeoutAreNotSuccessful(bool useWinInet)
+        {
+            UseWinInet(useWinInet);
+            foreach (var sender in Reply.Senders())
+            {
+                // a server each, as Mono's HttpWebRequest keeps a connection busy after its own timeout
+                using (var server = Backend())
+                {
+                    var missing = await sender.Value(server.Url + "missing");
+                    Assert.False(missing.Ok);
+                    // the HttpWebRequest path keeps no error response and answers BadRequest
+                    Assert.Equal(useWinInet ? HttpStatusCode.NotFound : HttpStatusCode.BadRequest, missing.Status);
+
+                    var unreachable = await sender.Value("http://127.0.0.1:" + LoopbackServer.FreePort() + "/");
+                    Assert.False(unreachable.Ok);
+                    Assert.Equal(HttpStatusCode.BadRequest, unreachable.Status);
+                    Assert.Equal(useWinInet, unreachable.AbortReason != null);
+
+                    var slow = await sender.Value(server.Url + "slow", timeout: 500);
+                    Assert.False(slow.Ok);
+                    if (useWinInet)
+                        Assert.StartsWith("timeout", slow.AbortReason);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task DestinationChecksLastModifiedPingFileCacheAndTagInfo()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "webutil-" + Guid.NewGuid().ToString("N"));
+            string cacheFolder = CacheManagerFactory.CacheFolder;
+            try
+            {
+                using (var server = Backend())
+                using (var client = new System.Net.Http.HttpClient())
+                {
+                    foreach (bool useWinInet in new[] { true, false })
+                    {
+                        UseWinInet(useWinInet);
+                        Assert.True((await WebUtil.HttpDestinationExists(server.Url + "get")).Item1);
+                        Assert.False((await Api.WebUtil.HttpDestinationExists(server.Url + "missing")).Item1);
+                        Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc), (await WebUtil.GetWebResourceLastModified(server.Url + "get")).Value.ToUniversalTime());
+                        Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc), (await Api.WebUtil.GetWebResourceLastModified(server.Url + "get")).Value.ToUniversalTime());
+                        Assert.Equal("GET ?program_name=SAPMV45A&screen_number=0101", await WebUtil.RequestTagInfo("SAPMV45A", "0101", server.Url + "echo"));
+                        Assert.Equal("GET ?a=1&program_name=SAPMV45A", await Api.WebUtil.RequestTagInfo("SAPMV45A", null, server.Url + "echo?a=1"));
+                    }
+                    Assert.True((await WebUtil.Ping(client, "a", server.Url + "auth", 1)).Ok);
+                    Assert.False((await Api.WebUtil.Ping(client, "a", server.Url + "missing", 1)).Ok);
+                }
+
+                Directory.CreateDirectory(folder);
+                string file = Path.Combine(folder, "landscape.xml");
+                File.WriteAllText(file, "<Landscape/>");
+                Assert.True(WebUtil.DoFileWebRequest(new Uri(file).AbsoluteUri, out string fileContent));
+                Assert.Equal("<Landscape/>", fileContent);
+                Assert.True(Api.WebUtil.DoFileWebRequest(new Uri(file).AbsoluteUri, out fileContent));
+
+                CacheManagerFactory.CacheFolder = folder;
+                Assert.Null(WebUtil.GetLandscapeFromCache(file));
+                foreach (var type in new[] { CacheManagerType.CONNECTION_LANDSCAPE, CacheManagerType.LANDSCAPE })
+                    File.WriteAllText(CacheManagerFactory.GetCacheManager(type, true, 0).GetCacheEntry(file).CacheFilePath, "cached " + type);
+                Assert.Equal("cached CONNECTION_LANDSCAPE", WebUtil.GetLandscapeFromCache(" " + file + " "));
+                Assert.Equal("cached LANDSCAPE", Api.WebUtil.GetLandscapeFromCache(file));
+            }
+            finally
+            {
+                CacheManagerFactory.CacheFolder = cacheFolder;
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+            }
+        }
+    }
+}
