@@ -136,6 +136,13 @@ namespace Model.Tests
         }
     }
 
+    internal class NoRuntime : Api.Runtime
+    {
+        public override string Name => "test";
+        public override List<Api.Connection> Connections { get; } = new List<Api.Connection>();
+        public override List<Api.Connection> LoadConnections() => Connections;
+    }
+
     [Collection("global state")]
     public class WebUtilTests : IDisposable
     {
@@ -292,6 +299,99 @@ namespace Model.Tests
             finally
             {
                 CacheManagerFactory.CacheFolder = cacheFolder;
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void PureHelpersJudgeXmlDomainsUrlsAndPaths()
+        {
+            Assert.True(WebUtil.IsValidXml("<?xml version=\"1.0\"?><a/>"));
+            Assert.False(Api.WebUtil.IsValidXml("<a/>"));
+            Assert.False(WebUtil.IsValidXml("no xml <"));
+            Assert.False(WebUtil.IsValidXml((WebUtil.ResponseData)null));
+            Assert.False(Api.WebUtil.IsValidXml(new Api.WebUtil.ResponseData(new WinInetHttpResponse("<a/>"))));
+
+            Assert.Equal(".example.com", WebUtil.GetDomain("app.example.com"));
+            Assert.Equal("", Api.WebUtil.GetDomain("localhost"));
+            Assert.Equal("h/x", WebUtil.StripUrl("https://h/x"));
+            Assert.Equal("h/x", Api.WebUtil.StripUrl("http://h/x"));
+            Assert.Equal("ftp://h/x", WebUtil.StripUrl("ftp://h/x"));
+
+            Assert.True(WebUtil.IsUrlDestination("https://h/landscape.xml"));
+            Assert.False(Api.WebUtil.IsUrlDestination("file:///tmp/landscape.xml"));
+            Assert.False(WebUtil.IsUrlDestination(""));
+            Assert.True(WebUtil.IsUriFileDestination("file://server/share/landscape.xml"));
+            Assert.False(Api.WebUtil.IsUriFileDestination(new Uri(Path.GetTempPath()).AbsoluteUri));
+            Assert.False(WebUtil.IsUriFileDestination("https://h/landscape.xml"));
+        }
+
+        [Fact]
+        public void GetAcceptLanguageReadsTheUsersSetting()
+        {
+            using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Internet Explorer\\International"))
+            {
+                object before = key.GetValue("AcceptLanguage");
+                key.SetValue("AcceptLanguage", "de-DE,en;q=0.5");
+                try
+                {
+#pragma warning disable CS0612 // obsolete, still called by the shell
+                    Assert.Equal("de-DE,en;q=0.5", WebUtil.GetAcceptLanguage());
+#pragma warning restore CS0612
+                    Assert.Equal("de-DE,en;q=0.5", Api.WebUtil.GetAcceptLanguage());
+                }
+                finally
+                {
+                    if (before == null)
+                        key.DeleteValue("AcceptLanguage");
+                    else
+                        key.SetValue("AcceptLanguage", before);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task ResolvePortalSapGuiTargetSavesTheShortcutAndOpensANewTab()
+        {
+            const string shortcut = "[System]\nName=Q01\nClient=100\n[Function]\nCommand=VA01";
+            var uiCallbacks = RuntimeServices.UiCallbacks;
+            string dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            string folder = Path.Combine(Path.GetTempPath(), "shortcut-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+            try
+            {
+                using (var server = new LoopbackServer(c => LoopbackServer.Write(c, shortcut)))
+                {
+                    foreach (bool useWinInet in new[] { true, false })
+                    {
+                        UseWinInet(useWinInet);
+                        var ui = new ShellFake<IUiCallbackService>();
+                        RuntimeServices.UiCallbacks = ui.Instance;
+                        var node = new MutableNode(new Connection("Q01", null), "Create Order", "node-1", server.Url + "va01", CanvasAppType.SapguiTransaction);
+                        var result = await RuntimeUtil.ResolvePortalSapGuiTarget(node, node.Connection, true, "tab-7");
+                        Assert.True(result.Key);
+                        Assert.Equal(LsapiNavMode.NewTab, result.Value.NavigationMode);
+                        Assert.Same(ui.Session, result.Value.Tag);
+                        Assert.Equal("tab-7", result.Value.TabId);
+                        Assert.Equal(server.Url + "va01", result.Value.StartUrl);
+                        Assert.Equal(shortcut, ui.ShortcutContent);
+                        Assert.Contains(ui.Calls, c => c.MethodName == "NavigateInUi" && c.Args[0] == result.Value);
+
+                        var events = new ShellFake<Api.IRuntimeEvents>();
+                        var apiNode = new Api.MutableNode(new Api.Connection("Q01", new NoRuntime()), "Create Order", "node-1", server.Url + "va01", Api.CanvasAppType.SapguiTransaction);
+                        var apiResult = await Api.RuntimeUtil.ResolvePortalSapGuiTarget(apiNode, apiNode.Connection, events.Instance, false);
+                        Assert.True(apiResult.Key);
+                        Assert.Same(events.Session, apiResult.Value.Tag);
+                        Assert.Equal(shortcut, events.ShortcutContent);
+                        Assert.DoesNotContain(events.Calls, c => c.MethodName == "OnNavigate");
+                    }
+                }
+            }
+            finally
+            {
+                RuntimeServices.UiCallbacks = uiCallbacks;
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
                 if (Directory.Exists(folder))
                     Directory.Delete(folder, true);
             }
