@@ -289,9 +289,11 @@ namespace com.sap.nw.nwbc.model.runtime
 								}
 
 								// Throwing inside finally replaces any pending return value, so
-								// the caller receives an NwbcException instead of false.
+								// the caller receives an NwbcException instead of false. The
+								// response is closed first, or it keeps its connection busy.
 								if (repeatWithRedirect && uri != null && uri.Scheme.Equals("http") && wasHttps)
 								{
+									response.Close();
 									throw new NwbcException("HttpRuntime: protocol switch from HTTPS to HTTP in redirect not allowed. Url: " + uri);
 								}
 								#endregion

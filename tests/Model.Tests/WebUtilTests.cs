@@ -15,6 +15,7 @@ using com.sap.nw.nwbc.model.node;
 using com.sap.nw.nwbc.model.runtime;
 using com.sap.nw.nwbc.util;
 using com.sap.nw.nwbc.util.cache;
+using com.sap.nw.nwbc.util.cookiestore;
 using Xunit;
 using Api = com.sap.nw.nwbc.model.api.runtime;
 
@@ -76,6 +77,55 @@ namespace Model.Tests
             _listener.Stop();
             _listener.Close();
         }
+    }
+
+    /// <summary>A raw server on 127.0.0.1, one answer a connection, over TLS when given a certificate.</summary>
+    internal sealed class RawServer : IDisposable
+    {
+        private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+        public readonly List<string> RequestLines = new List<string>();
+
+        public RawServer(string answer, X509Certificate2 certificate = null)
+        {
+            _listener.Start();
+            Task.Run(async () =>
+            {
+                while (true)
+                {
+                    TcpClient client;
+                    try { client = await _listener.AcceptTcpClientAsync(); }
+                    catch (Exception) { return; }
+                    _ = Task.Run(async () =>
+                    {
+                        using (client)
+                        {
+                            Stream stream = client.GetStream();
+                            if (certificate != null)
+                            {
+                                var tls = new SslStream(stream);
+                                await tls.AuthenticateAsServerAsync(certificate);
+                                stream = tls;
+                            }
+                            var reader = new StreamReader(stream);
+                            lock (RequestLines)
+                                RequestLines.Add(reader.ReadLine());
+                            while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                            byte[] reply = Encoding.ASCII.GetBytes(answer);
+                            stream.Write(reply, 0, reply.Length);
+                            stream.Flush();
+                        }
+                    });
+                }
+            });
+        }
+
+        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+        /// <summary>A self-signed certificate for 127.0.0.1, made for these tests only.</summary>
+        public static X509Certificate2 TestCertificate => new X509Certificate2(Convert.FromBase64String(
+            "MIIJSQIBAzCCCQ8GCSqGSIb3DQEHAaCCCQAEggj8MIII+DCCA68GCSqGSIb3DQEHBqCCA6AwggOcAgEAMIIDlQYJKoZIhvcNAQcBMBwGCiqGSIb3DQEMAQYwDgQIBRfL9VEee8wCAggAgIIDaLYsEvX0MvH3T8ev5vqGl3f64RhI6TSQO32fXZMRaD8np/mOt0wYWDVZEFyQ7J5lBaQ1r05nDd2aTsz7XIJbokk2CxVLP1wj8i2z4ZlUA2WD3kgmd1rApfVmJT5czWoel+T2SqRfySc2R5DdV33XT66OCLZRxUqiLj1Pcq7vSv7My3bYg9xwYHnSAVkudbDphpArMai6r2Q8+bTUr+FBWwlziOpA941PW14j9SGG4NEM+sBWVVh5jUjlB/erTOZN4PAk9Y34BoPxaIOWzAobtSaq7XTSG0fN4D2qr9Wuh6Ob2J3OaPmI38bjyZDu+mh3imrrn9pjpUViyDZXs265T9uV4r6GVj6+akkysNsrc1HGTerznf5H5m6c2uZ5rmzUkt8FOCSMZuRD63slLTPQdEDEesZze+4yHtbeW7Ttco5meL2RNV7DXRSr4Ke4UdFjjylxmi6rpLFBslugIYO7IlmamAwZ+DAQMtrOAhq4j6BB1U9KAIr+3XRAdzc/+9tlzLjwQ6l/1LdjRTNkphZzpmG9o1iiD6TfhFMsSOC7oiyj6OPHcgL4GBax2CHWmGZqEjkrI3HZpiIme4Lc6BPddlPuLqXwMMvIRQweZAX88ql9x62rq94llB3nyKtvT6/Y4Qwe+kkbe/QlCCscogCXSURe3choL9RvG2OSAF0NC7okHbkxJyz2mKyUQprHwa5i82RThuTfRzBNzd/zGXy5sixVvqtPerxGnywLHTO02376ZkjEAQdoMfxHVj9fibG33sXFwdLmRnEHinhsBEzs+KXiZKyqSgQochytv/vkpgwyeIfzZomdj//vnwGj9BYLHH1l05+0z4ZjCWlPqZtGSGGOu42iPvt5RHtu4FWAxAkpk+319OtmZoK33Px+BpamSgS80vcr9CenYgT7E++vUUaAYGPU3JNAi9FDrevqJW4LmUoohKb4gXOWOzhb/9V+G/Kb0tGThxyeKTk6MASzSuSPNezzDJikoeIyV/fZJ2sYqaYQCUImlOuuWPeXvL3HOMrvTlwztTDYWgGbB0wf/+b3EK3f5Vg5pg6/gccjwAec1R/gQ+BpIPi5VnbxWOI+fYMiWdK2SUQJuX+nrjxOTxPZ9dIuGqgd7zln91T2xX82Sb/uH3JETmB2DC4hYesS6QCzwKoWizN5MIIFQQYJKoZIhvcNAQcBoIIFMgSCBS4wggUqMIIFJgYLKoZIhvcNAQwKAQKgggTuMIIE6jAcBgoqhkiG9w0BDAEDMA4ECOe0pBVKdsKaAgIIAASCBMikwf31YL3YryEKc+Oo8/vDVBka+KigWcKAhTkxEINV1WIaVDOSZP0GdhV1arlHOBgDaeMqFzVlQlMFkSavYhF4LkVVfuTc9Af4hqmzvdDoXajE8cmgMq9VLaCDlk8v/pYdXjPJVkAQxnrfJZkdwwWES4vdBDGWaaDoS6r85hxp8V+Sf6iooOZR36HU2FYCMjGpRXtgPJBQ1a5OiKltsVKCp6ZS7Y1njlU706EXLmPQY2Gt7U0gj+etmI3dAtECsx4RmEV6iz5BUqiwruS/SGAtOZ4xtHS55F/owQot61y+WePPCq80PQVKv8yIp7E30p4Em3oXJaLLeMojvqwEtgk/dvF1i570r0YwsrdNiPZdI/d7xRvUdEm3la77Omn0ssREOTUFKQ5sDRsNqPtY+hXywHxMWSL7HuacjAA/u79B9muq16sRGqI+XMavppleP9P1uvEk+A9jE0BZ1G+hHoVVWP3zIMbm3Cm9ZxvO9ROcI2vlh72tGaDhHGWX+LY57EgTotasG8859rJwXVdCOvAylQu2e1de+RKEd3Ez3hrlE/3k6a7j/jdcY2yAhqL0ERokJeNH7FIXukK6LNwqcaxQPS7QtJztxYkUPCz1Vz7celkxQ90xOODkfuFI8uqN0DoWxTj9wZVEC4CymFQ2UioLAlL/1C9eRJjTZENt5K4YkGo1AV7mLSZojnIcKX6xy2EnBDkfTwtzmD+kacGlT9ZqVRwsnPWPN9qKq2h7NrU1yN7gVuhStfhlN0GSDw27sjpbwd/AD6Db+12BGHD6AREelkVXu54bN3Lu/xch68gLkwwWTfnivh2KVbJg+tX8wSqZdlSvx1hFU+466p8shYiCvJ/fXUC5vbEvVNMyRQTgmsNx6vRvOBiRhdZQdU3ko1mqlJzb4t0PKFxiParWxaNn8L4lX4bu3vx4AzC1Dk7wlCPvja/QW6OPWr6sHpSDDhYoWbGgs9iH68m0mciMeaVufu3gfXFzx//n9PU7VBpy6z8bJ7equzMij0CklUTv1DQEya457PLbN1XtF8dyAHAlgRAX+vyYPu8AHolsk3L0bYdJg1dlBddUT6g/DH4K9k2ExlgZCJKWNKYRW+VDHci/xlcT8pA1cxTAzPzrTlapP9JwhyV6Oo/XueImOHoZDroKgqpTiph7aEPtvdkb2vL7c0hYpZh9sIleDIj6P0B6Zv0CiwnIwZH/08mb3vykxePlOo3o3XmRsL/b6datyHmKb5QwHlnwL3g0xoO2jWwYZe4aQgmC7E4Ekwm9hDan2ipRQrRluGQI3vx8XuZu29XepiuS9NOfECA0NvwOQiwZcNZ37XdpGsU3K8/BTKE4RLaMWruQIeTwFQMxLyur2JLjQpWLj2cDlfv1XJoDuTInzAaJlDSw7rPclYoxoB7JxZnoDvZaIqA0NGWFK+/i3jVPsv0BsAO/x4GUXGD+AJOUKpxUykvPyB/u1oem4q2opzH9HqZ7xYTNYp7jxO0v0zuVVYMF+XKPsNt7B6j/tMMIBmgs9oS5AlBv0m5Z/9kYLJYSEUbLlwDbhPqv9JBrtdzmK+FCFL2kDjXZimGbLMZvdTcvQtVD1Qx//OFx+xyxzkaWIIj8Ma4VnszFUMSYVexre/zLVYlKh/0xJTAjBgkqhkiG9w0BCRUxFgQUEQLUCl9N9Pgf3lHNQKlMTJTPlB4wMTAhMAkGBSsOAwIaBQAEFP/bS5U3/r/1yRssyymCV5T/pQNFBAhM/TW+GyB2sAICCAA="), "test");
+
+        public void Dispose() => _listener.Stop();
     }
 
     /// <summary>What both WebUtil copies' ResponseData give, read at once.</summary>
@@ -254,6 +304,61 @@ namespace Model.Tests
                     Assert.False(slow.Ok);
                     if (useWinInet)
                         Assert.StartsWith("timeout", slow.AbortReason);
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task RedirectFromHttpsToHttpIsRefused(bool useWinInet)
+        {
+            UseWinInet(useWinInet);
+            var validation = ServicePointManager.ServerCertificateValidationCallback;
+            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
+            try
+            {
+                using (var plain = Backend())
+                using (var tls = new RawServer("HTTP/1.1 302 Found\r\nLocation: " + plain.Url + "get\r\nContent-Length: 0\r\nConnection: close\r\n\r\n", RawServer.TestCertificate))
+                {
+                    foreach (var sender in Reply.Senders())
+                    {
+                        Reply reply = null;
+                        var error = await Record.ExceptionAsync(async () => reply = await sender.Value("https://127.0.0.1:" + tls.Port + "/start"));
+                        if (useWinInet)
+                            Assert.False(reply.Ok, sender.Key);
+                        else
+                            Assert.IsType<NwbcException>(error);
+                    }
+                    Assert.Equal(4, tls.RequestLines.Count);
+                }
+            }
+            finally
+            {
+                ServicePointManager.ServerCertificateValidationCallback = validation;
+            }
+        }
+
+        [Fact]
+        public async Task ContextIdCookieIsLeftOutWhenFiltered()
+        {
+            UseWinInet(false);
+            using (var server = Backend())
+            {
+                var uri = new Uri(server.Url);
+                CookieHandler.Instance.Add(null, uri, new CookieCollection { new Cookie("sap-contextid", "SID:1", "/"), new Cookie("kept", "sap-contextid-like", "/") });
+                try
+                {
+                    foreach (var reply in new[] { Reply.Of(WebUtil.SendHttpRequest(server.Url + "h/final", doFilterSapConetxtId: true)),
+                        Reply.Of(await Api.WebUtil.SendHttpRequestAsync(server.Url + "h/final", doFilterSapConetxtId: true)) })
+                    {
+                        Assert.Contains("kept=sap-contextid-like", reply.Content);
+                        Assert.DoesNotContain("sap-contextid=", reply.Content);
+                    }
+                }
+                finally
+                {
+                    CookieHandler.Instance.Add(null, uri, new CookieCollection { new Cookie("sap-contextid", "", "/") { Expired = true }, new Cookie("kept", "", "/") { Expired = true } });
                 }
             }
         }

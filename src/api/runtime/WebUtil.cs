@@ -367,7 +367,9 @@ namespace com.sap.nw.nwbc.model.api.runtime
                                 {
                                     // A redirect from an https origin to an http target is
                                     // refused. The NwbcException leaves the finally block and
-                                    // replaces any pending return or loop.
+                                    // replaces any pending return or loop. The response is
+                                    // closed first, or it keeps its connection busy.
+                                    response.Close();
                                     throw new NwbcException("HttpRuntime: protocol switch from HTTPS to HTTP in redirect not allowed. Url: " + uri);
                                 }
                             }
