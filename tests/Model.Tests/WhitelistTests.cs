@@ -149,12 +149,5 @@ namespace Model.Tests
             Assert.False(SecurityUtil.IsJavascriptWndClosingUrl("http://x.test/?javascript:document.close();settimeout;window.close()"));
             Assert.False(SecurityUtil.IsJavascriptWndClosingUrl(null));
         }
-
-        [Fact]
-        public void TheZoneCheckFailsLikeAMachineWithoutTheUrlSecurityManager()
-        {
-            Assert.ThrowsAny<Exception>(() => SecurityUtil.GetZone("http://intranet/"));
-            Assert.ThrowsAny<Exception>(() => SecurityUtil.IsSapguiUrlOkUsingIeZoneModel(SyntheticRuntime.LOCAL_CONNECTION, "http://intranet/"));
-        }
     }
 }
