@@ -16,7 +16,7 @@ namespace com.sap.nw.nwbc.util
 {
     public static class StringExtensions
     {
-        public static bool IsSet(this string value) => !string.IsNullOrEmpty(value);
+        public static bool IsSet(this string value) => !string.IsNullOrWhiteSpace(value);
 
         public static bool IsSet(this SecureString value) => value != null && value.Length > 0;
 
@@ -49,8 +49,6 @@ namespace com.sap.nw.nwbc.util
     public class NwbcException : Exception
     {
         public NwbcException(string message) : base(message) { }
-
-        public NwbcException(string message, Exception inner) : base(message, inner) { }
     }
 
     public static class DebugUtil

@@ -24,7 +24,7 @@ namespace com.sap.nw.nwbc.model.api
 
         private string _translatedMessage;
 
-        internal static void SetHandler(IUiStatusHandler uiStatusHandlerHandler)
+        public static void SetHandler(IUiStatusHandler uiStatusHandlerHandler)
         {
             __uiStatusHandlerHandler = uiStatusHandlerHandler;
         }

@@ -37,9 +37,9 @@ namespace com.sap.nw.nwbc.model.query
             if (query.StartsWith("&") || query.StartsWith("?"))
                 query = query.Substring(1);
 
-            // Duplicate detection is a plain substring test, so a parameter contained in an
-            // existing one is also skipped.
-            if (_query != null && _query.Contains(query))
+            // Only a whole-parameter repeat is skipped: "&" around both sides keeps "id=1" from
+            // matching inside "id=10" or "userid=1".
+            if (_query != null && ("&" + _query + "&").Contains("&" + query + "&"))
             {
                 Log.Warn("Parameter '" + query + "' is already part of query: ", _query);
                 return;

@@ -103,14 +103,14 @@ namespace com.sap.nw.nwbc.model.runtime {
                 throw new System.NullReferenceException("List not found for item priority: " + item._priority);
             }
 
-            // The first item in a bucket needs no ordering or duplicate check.
-            if (list.Count == 0) {
-                list.AddFirst(item);
-                return;
-            }
-
             var listElement = list.First;
             var found = false;
+
+            // The first item in a bucket needs no ordering or duplicate check; it skips the loop
+            // but still reaches the cap check.
+            if (listElement == null) {
+                list.AddFirst(item);
+            }
 
             while (listElement != null) {
                 var isSameNodeId =

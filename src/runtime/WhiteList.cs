@@ -32,12 +32,15 @@ namespace com.sap.nw.nwbc.model.runtime
 
         /// <summary>
         /// Reads from the caller's reader until the closing WHITE_LIST tag and stops there, so the
-        /// caller carries on right after the list. On an XmlException it logs and returns the items
-        /// complete so far; the outer parser then fails on the same broken input.
+        /// caller carries on right after the list; an empty WHITE_LIST element gives an empty list.
+        /// On an XmlException it logs and returns the items complete so far; the outer parser then
+        /// fails on the same broken input.
         /// </summary>
         public static List<WhiteList> Parse(XmlTextReader reader)
         {
             var whitelists = new List<WhiteList>();
+            if (reader.IsEmptyElement)
+                return whitelists;
             var whitelist = new WhiteList();
 
             string elementName = null;

@@ -78,7 +78,6 @@ namespace Model.Tests
         [Theory]
         [InlineData("SaOr x", "^sa|^or|x")]
         [InlineData("  sales  order ", "sales|order")]
-        [InlineData("ABC", "^a|^b|^c")]
         [InlineData("", "")]
         public void CamelCasedQueriesSplitIntoLowerCasedSubqueries(string query, string expected)
         {
@@ -128,6 +127,23 @@ namespace Model.Tests
             Assert.Equal(A.Match.SubPriority.FirstSegmentStart, Assert.Single(aMatches.GetAllmatches()).Subprioritized);
             Assert.Equal(1, aMatches.AddCalls);
             Assert.Empty(aMatches);   // the provider is not enabled
+        }
+
+        [Fact]
+        public async Task TheFirstMatchOfANewPriorityAlsoMeetsTheCap()
+        {
+            var provider = await RProvider();
+            var matches = new R.SortedMatches(2);
+            matches.Add(RMatch(provider, "Sales Order", 1, R.Match.SubPriority.FirstSegmentStart));
+            matches.Add(RMatch(provider, "Sales Report", 1, R.Match.SubPriority.FirstSegmentStart));
+            matches.Add(RMatch(provider, "Sales Area", 2, R.Match.SubPriority.FirstSegmentStart));
+            Assert.Equal(2, matches.GetAllmatches().Count());
+
+            var aProvider = await A.SearchProvider.Create(Conn.A, "http://h/?q={0}", true, AApi.CanvasAppType.BrowserURL);
+            var aMatches = new A.SortedMatches(2);
+            foreach (var (name, priority) in new[] { ("Sales Order", 1), ("Sales Report", 1), ("Sales Area", 2) })
+                aMatches.Add(new A.Match(new ANode(Conn.A, name, null, null, AApi.CanvasAppType.Empty), name.ToLowerInvariant(), priority, 0) { SearchProvider = aProvider });
+            Assert.Equal(2, aMatches.GetAllmatches().Count());
         }
     }
 

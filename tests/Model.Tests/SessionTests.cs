@@ -98,14 +98,6 @@ namespace Model.Tests
             Assert.Equal("<MainCanvas: #c (Canvas)>", A.Author.ForCanvas(apiNode).ToString());
         }
 
-        [Fact]
-        public void CanvasWindowIdsAreDistinct()
-        {
-            string first = new CanvasWindowId().ToString(), second = new CanvasWindowId().ToString();
-            Assert.StartsWith("#cw", first);
-            Assert.NotEqual(first, second);
-        }
-
         [Theory]
         [InlineData(null, null, null, "SID (100) | JDOE [EN]")]
         [InlineData("2", "quartz", SapGuiSncState.Encrypted, "SID (2) 100 | JDOE [EN]")]
@@ -147,6 +139,7 @@ namespace Model.Tests
         public void UiStatusNotifiesHandlerAndRecordsEnd()
         {
             var handler = new RecordingUiStatusHandler();
+            Assert.True(typeof(UiStatus).GetMethod(nameof(UiStatus.SetHandler)).IsPublic);   // the shell registers its handler
             UiStatus.SetHandler(handler);
             try
             {

@@ -92,6 +92,16 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void AnEmptyWhiteListKeepsTheSectionsAfterIt()
+        {
+            var info = SystemInfo.Parse("<SYSTEM_INFO><WHITE_LIST/><CONFIGURATION><SYSTEM_ID>Q01</SYSTEM_ID></CONFIGURATION><USER_INFO><USER>JDOE</USER></USER_INFO></SYSTEM_INFO>");
+
+            Assert.Empty(info.WhiteListEntries);
+            Assert.Equal("Q01", info.GetValue(SystemInfoParamT.SIP_SYSTEM_ID));
+            Assert.Equal("JDOE", info.GetValue(SystemInfoParamT.SIP_USER));
+        }
+
+        [Fact]
         public void MalformedDocumentGivesNull()
         {
             Assert.Null(SystemInfo.Parse("<SYSTEM_INFO><CONFIGURATION></SYSTEM_INFO>"));

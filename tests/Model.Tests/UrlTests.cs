@@ -33,6 +33,20 @@ namespace Model.Tests
             Assert.False(A.BasicExtensionMethods.IsSet(new A.UrlQueryString("")));
         }
 
+        [Fact]
+        public void QueryDuplicateCheckComparesWholeParameters()
+        {
+            var query = new UrlQueryString("id=10&userid=5");
+            query.Append("id=1");
+            query.Append("id=5");
+            Assert.Equal("id=10&userid=5&id=1&id=5", query.ToString());
+
+            var apiQuery = new A.UrlQueryString("id=10&userid=5");
+            apiQuery.Append("id=1");
+            apiQuery.Append("id=5");
+            Assert.Equal("id=10&userid=5&id=1&id=5", apiQuery.AsStringQuery);
+        }
+
         [Theory]
         [InlineData("1.105.2.20210811143901-201907311041", "1.105.2", 105)]
         [InlineData("no version", "", 0)]

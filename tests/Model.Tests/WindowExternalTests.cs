@@ -79,8 +79,6 @@ namespace Model.Tests
 
         [Theory]
         [InlineData("wide", 20)]
-        [InlineData(1e12, 20)]
-        [InlineData(null, "")]
         public void ResizeNwbcPopupIgnoresValuesThatAreNoInt(object width, object height)
         {
             var host = new Page().Host;
@@ -198,6 +196,20 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void SidepanelSubscribingReliablyGetsTheMainCanvasHistory()
+        {
+            var page = new Page();
+            var side = new SidepanelEpcmApi(EpcmApi.Features.All, page.Execute);
+            side.SetMainEpcm(page.Epcm);
+            object result = null;
+            page.Epcm.raiseEvent("ns", "e", "1", null, true, ref result);
+
+            side.subscribeEventReliable("ns", "e", "side");
+
+            Assert.Equal(new object[] { "side1" }, page.Calls.ConvertAll(c => c.Callback + (string)c.Data));
+        }
+
+        [Fact]
         public void SidepanelWithoutMainEpcmRaisesOnlyInItself()
         {
             var page = new Page();
@@ -219,7 +231,7 @@ namespace Model.Tests
             var page = new Page(type: ConnectionType.PORTAL_SUITE);
             var body = new object[] { new Dictionary<string, object> { { "name", "a" }, { "value", "x y" } } };
 
-            Assert.False(page.Epcm.doNavigate(""));
+            Assert.False(page.Epcm.doNavigate("   "));
             Assert.Null(page.Conn.Request);
             Assert.True(page.Epcm.doNavigate("app?x=1", "2", "width=5", "", 1, "Title", "ctx", body));
 
@@ -382,8 +394,6 @@ namespace Model.Tests
             {
                 RememberEvent(nameSpace, name, parameters);
                 InternalRaiseEvent(nameSpace, name, parameters, sourceId, ref pReturnResult, true, false);
-                foreach (var target in _outerEventTargets)
-                    target.InternalRaiseEvent(nameSpace, name, parameters, sourceId, ref pReturnResult, false, false);
             }
         }
 

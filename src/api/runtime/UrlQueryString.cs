@@ -60,9 +60,9 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 query = query.Substring(1);
             }
 
-            // The duplicate check is a substring test, so "a=1" is skipped when the query already
-            // holds "xa=10"; a skipped value is only logged.
-            if (_query != null && _query.Contains(query))
+            // The duplicate check compares whole parameters, with "&" around both sides, so "a=1"
+            // is still added when the query holds "xa=10"; a skipped value is only logged.
+            if (_query != null && ("&" + _query + "&").Contains("&" + query + "&"))
             {
                 Log.Warn("Parameter '" + query + "' is already part of query: ", _query);
             }

@@ -156,10 +156,9 @@ namespace com.sap.nw.nwbc.model.api.runtime.search
             // if the list is empty, just add the item
             if (currentList.Count == 0)
             {
-                // The first item of a new priority is inserted directly, so this path skips the
-                // size limit check below.
+                // The first item of a new priority is inserted directly, then meets the size
+                // limit check below.
                 currentList.AddFirst(item);
-                return;
             }
             else
             {

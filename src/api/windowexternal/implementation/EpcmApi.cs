@@ -411,6 +411,11 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
                         pReturnResult = _scriptExecutor.Invoke(scriptObject, parentScope, paramStrLst);
                     }
                 }
+                if (dispatchToOuterEventTargets)
+                {
+                    foreach (EpcmApi outer in new List<EpcmApi>(_outerEventTargets))
+                        outer.InternalRaiseEvent(nameSpace, name, parameters, sourceId, ref pReturnResult, false, bChildToParentsNamespaceCheck);
+                }
             }
         }
 
