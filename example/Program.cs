@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using com.sap.nw.nwbc.model.runtime;
 using com.sap.nw.nwbc.model.security;
@@ -27,7 +28,7 @@ static class Example
         Console.WriteLine("client:    " + info.GetValue(SystemInfoParamT.SIP_CLIENT));
         Console.WriteLine("user:      " + info.GetValue(SystemInfoParamT.SIP_USER));
         Console.WriteLine("language:  " + info.GetValue(SystemInfoParamT.SIP_LANGUAGE));
-        foreach (WhiteList entry in info.WhiteListEntries)
+        foreach (WhiteList entry in info.WhiteListEntries ?? new List<WhiteList>())
         {
             Console.WriteLine("whitelist: " + SecurityUtil.FormatWhiteListPattern(entry));
         }

@@ -16,14 +16,10 @@ namespace com.sap.nw.nwbc.util.cache
 
     public class NWBCCacheEntry
     {
-        internal NWBCCacheEntry(string key, string cacheFilePath)
+        internal NWBCCacheEntry(string cacheFilePath)
         {
-            Key = key;
             CacheFilePath = cacheFilePath;
         }
-
-        /// <summary>The path or URL that the entry caches.</summary>
-        public string Key { get; }
 
         /// <summary>Where the cached copy lies on disk.</summary>
         public string CacheFilePath { get; }
@@ -40,7 +36,7 @@ namespace com.sap.nw.nwbc.util.cache
             using (var sha = SHA256.Create())
             {
                 string name = string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes(key.ToLowerInvariant())).Select(b => b.ToString("x2")));
-                return new NWBCCacheEntry(key, Path.Combine(_folder, name + ".cache"));
+                return new NWBCCacheEntry(Path.Combine(_folder, name + ".cache"));
             }
         }
 

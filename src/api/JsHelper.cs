@@ -8,7 +8,6 @@ using com.sap.nw.nwbc.model.api.runtime;
 using System.Web.Script.Serialization;
 using System.Reflection;
 
-
 using com.sap.nw.nwbc.util;
 using com.sap.nw.nwbc.util.trace;
 

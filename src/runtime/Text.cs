@@ -1,4 +1,3 @@
-
 namespace com.sap.nw.nwbc.model.runtime {
     /// <summary>
     /// A piece of result text with a flag marking it for highlighting.

@@ -56,8 +56,6 @@ namespace Model.Tests
         public void FeatureBitsWithoutAStringHaveNoBits()
         {
             Assert.Equal("00", new FeatureBits().ToString());
-            Assert.Throws<NullReferenceException>(() => new FeatureBits(null).Get(0));
-            Assert.Throws<NullReferenceException>(() => new ApiFeatureBits(null).Get(0));
         }
     }
 

@@ -380,8 +380,8 @@ namespace Model.Tests
                         Assert.False((await Api.WebUtil.HttpDestinationExists(server.Url + "missing")).Item1);
                         Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc), (await WebUtil.GetWebResourceLastModified(server.Url + "get")).Value.ToUniversalTime());
                         Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc), (await Api.WebUtil.GetWebResourceLastModified(server.Url + "get")).Value.ToUniversalTime());
-                        Assert.Equal("GET ?program_name=SAPMV45A&screen_number=0101", await WebUtil.RequestTagInfo("SAPMV45A", "0101", server.Url + "echo"));
-                        Assert.Equal("GET ?a=1&program_name=SAPMV45A", await Api.WebUtil.RequestTagInfo("SAPMV45A", null, server.Url + "echo?a=1"));
+                        Assert.Equal("GET ?program_name=ZDEMOPRG&screen_number=0101", await WebUtil.RequestTagInfo("ZDEMOPRG", "0101", server.Url + "echo"));
+                        Assert.Equal("GET ?a=1&program_name=ZDEMOPRG", await Api.WebUtil.RequestTagInfo("ZDEMOPRG", null, server.Url + "echo?a=1"));
                     }
                     Assert.True((await WebUtil.Ping(client, "a", server.Url + "auth", 1)).Ok);
                     Assert.False((await Api.WebUtil.Ping(client, "a", server.Url + "missing", 1)).Ok);
@@ -459,7 +459,7 @@ namespace Model.Tests
         [Fact]
         public async Task ResolvePortalSapGuiTargetSavesTheShortcutAndOpensANewTab()
         {
-            const string shortcut = "[System]\nName=Q01\nClient=100\n[Function]\nCommand=VA01";
+            const string shortcut = "[System]\nName=Q01\nClient=100\n[Function]\nCommand=ZDEMO1";
             var uiCallbacks = RuntimeServices.UiCallbacks;
             string dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             string folder = Path.Combine(Path.GetTempPath(), "shortcut-" + Guid.NewGuid().ToString("N"));

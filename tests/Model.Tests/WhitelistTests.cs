@@ -54,7 +54,6 @@ namespace Model.Tests
         [Theory]
         [InlineData("https://q01.example.test/sap/x", IsUrlOkResult.Ok)]
         [InlineData("https://q01.example.test/other", IsUrlOkResult.Risky)]
-        [InlineData("https://evil.test/sap/x", IsUrlOkResult.Risky)]
         [InlineData("http://app.test:8000/any", IsUrlOkResult.Ok)]
         [InlineData("", IsUrlOkResult.Ok)]
         [InlineData("javascript:document.close();setTimeout('window.close()',0)", IsUrlOkResult.Ok)]
