@@ -111,8 +111,8 @@ namespace com.sap.nw.nwbc.model.runtime
                 {
                     String[] splitKeyValue = s.Split('=');
                     // Only the text between the first and second '=' becomes the value; anything
-                    // after a second '=' is dropped.
-                    String key = splitKeyValue[0];
+                    // after a second '=' is dropped. White space around the key is trimmed.
+                    String key = splitKeyValue[0].Trim();
 
                     // Empty segments, such as those from a trailing separator, are skipped.
                     if (key.IsSet())

@@ -126,6 +126,11 @@ namespace Model.Tests
             Assert.Null(api.Height);
             Assert.False(api.ForceExternalInNwbc);
             Assert.False(A.WindowOpenAttributes.Parse("").HasAttributes);
+            // the usual window.open style puts a space after each comma
+            var spaced = WindowOpenAttributes.Parse("width=400, height=300, forceExternalInNwbc=true");
+            var apiSpaced = A.WindowOpenAttributes.Parse("width=400, height=300, forceExternalInNwbc=true");
+            Assert.Equal((400, 300, true), (spaced.Width, spaced.Height, spaced.ForceExternalInNwbc));
+            Assert.Equal((400, 300, true), (apiSpaced.Width, apiSpaced.Height, apiSpaced.ForceExternalInNwbc));
             Assert.NotEqual(new A.WindowId(null), new A.WindowId(null));
         }
 

@@ -101,9 +101,10 @@ namespace com.sap.nw.nwbc.model.api.runtime
 				foreach (var part in parts)
 				{
 					// A second '=' in a part is dropped, and a key without '=' is stored with a
-					// null value.
+					// null value. White space around the key, as in "width=400, height=300", is
+					// trimmed.
 					var keyvalue = part.Split(new[] {'='});
-					var key = keyvalue[0];
+					var key = keyvalue[0].Trim();
 					if (key.IsSet())
 					{
 						var value = keyvalue.Length > 1 ? keyvalue[1] : null;
