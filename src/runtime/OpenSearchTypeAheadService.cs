@@ -26,8 +26,8 @@ namespace com.sap.nw.nwbc.model.runtime {
         public override async Task<List<SearchItem>> GetSearchItems(SearchProvider searchProvider, string searchText, SortedMatches matchedResults, CancellationToken ct) {
             var list = new List<SearchItem>();
             try {
-                // The search text goes into the URL unescaped.
-                var searchQueryRaw = searchText;
+                // The search text goes into the URL escaped.
+                var searchQueryRaw = Uri.EscapeDataString(searchText);
 
                 if (this._mimeType == "application/x-suggestions+json") {
                     string url = this._typeAheadUrl.Replace("{searchTerms}", searchQueryRaw);
@@ -128,7 +128,7 @@ namespace com.sap.nw.nwbc.model.runtime {
         }
 
         /// <summary>
-        /// Same placeholder filling as the JSON path, with the text inserted unescaped.
+        /// Same placeholder filling as the JSON path, with the escaped text inserted.
         /// </summary>
         private async Task<XmlDocument> RequestTypeAheadXml(SearchProvider searchProvider, string typeAheadQuery, CancellationToken ct) {
             var url = this._typeAheadUrl.Replace("{searchTerms}", typeAheadQuery);

@@ -295,6 +295,8 @@ namespace Model.Tests
                 var plain = new R.SortedMatches(10);   // lower-case subqueries match anywhere
                 await ((R.TypeAheadSearchService)provider.Services[1]).GetSearchItems(provider, "sa port", plain, CancellationToken.None);
                 Assert.Equal("[Sa]les S[port] Order", plain.Select(Runs).ElementAt(3));
+                await ((R.TypeAheadSearchService)provider.Services[1]).GetSearchItems(provider, "a&b", new R.SortedMatches(10), CancellationToken.None);
+                Assert.Contains("/json?q=a%26b", server.Requests);   // the search text is escaped
 
                 var xmlProvider = (R.OpenSearchProvider)await R.SearchProvider.Create(Conn.R, server.Base + "/osd", true, R.CanvasAppType.BrowserURL);
                 var xmlMatches = new R.SortedMatches(10);
@@ -302,6 +304,8 @@ namespace Model.Tests
                 Assert.Equal(server.Base + "/i.png", xmlItems[1].ImageUrl);
                 Assert.Equal("d", xmlItems[1].Description);
                 Assert.Contains("/xml?q=SaOr&s=0", server.Requests);
+                await ((R.TypeAheadSearchService)xmlProvider.Services[1]).GetSearchItems(xmlProvider, "a#b", new R.SortedMatches(10), CancellationToken.None);
+                Assert.Contains("/xml?q=a%23b&s=0", server.Requests);
                 Assert.Equal(new[] { "xyz", "[Sa]les [Or]der" }, xmlMatches.GetAllmatches().Select(Runs));
                 Assert.Empty(xmlMatches);   // a provider not enabled is left out of the enumeration
             }
@@ -324,6 +328,10 @@ namespace Model.Tests
                 var xmlItems = await ((A.TypeAheadSearchService)xmlProvider.Services[1]).GetSearchItems(xmlProvider, "SaOr", xmlMatches, CancellationToken.None);
                 Assert.Equal(server.Base + "/i.png", xmlItems[1].ImageUrl);
                 Assert.Equal(new[] { "[Sa]les [Or]der", "xyz" }, xmlMatches.Select(Runs));
+                await ((A.TypeAheadSearchService)provider.Services[1]).GetSearchItems(provider, "a&b", new A.SortedMatches(10), CancellationToken.None);
+                await ((A.TypeAheadSearchService)xmlProvider.Services[1]).GetSearchItems(xmlProvider, "a#b", new A.SortedMatches(10), CancellationToken.None);
+                Assert.Contains("/json?q=a%26b", server.Requests);
+                Assert.Contains("/xml?q=a%23b&s=0", server.Requests);
             }
         }
 

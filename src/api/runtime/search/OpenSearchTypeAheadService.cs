@@ -45,13 +45,13 @@ namespace com.sap.nw.nwbc.model.api.runtime.search
             List<SearchItem> searchItems = new List<SearchItem>();
             try
             {
-                String suggestQuery = searchText;
+                String suggestQuery = Uri.EscapeDataString(searchText);
 
                 // JSON suggestion responses are fetched and matched separately and returned early.
                 // Every other mime type is treated as the searchsuggest2 XML format.
                 if (_mimeType == "application/x-suggestions+json")
                 {
-                    // The search text is inserted into the url without escaping. Optional
+                    // The escaped search text is inserted into the url. Optional
                     // OpenSearch parameters are filled with start index 0 and at most 100 results.
                     String suggestUrl = _typeAheadUrl.Replace("{searchTerms}", suggestQuery);
                     if (suggestUrl.Contains("{startIndex?}"))
