@@ -118,7 +118,7 @@ namespace com.sap.nw.nwbc.model.runtime
         public List<SearchItem> ParseJson(string jsonText, CancellationToken ct)
         {
             var list = new List<SearchItem>();
-            var document = JsonDocument.Parse(jsonText);
+            using var document = JsonDocument.Parse(jsonText);
             var root = document.RootElement;
             var rootArrSize = document.RootElement.GetArrayLength();
             if (rootArrSize < 4)
@@ -270,15 +270,17 @@ namespace com.sap.nw.nwbc.model.runtime
         /// </summary>
         internal static async Task<Template> GetTemplate(string descriptionUrl, Connection connection)
         {
+            Task<Template> template;
             lock (__templates)
             {
                 if (!__templates.ContainsKey(descriptionUrl))
                 {
                     __templates.Add(descriptionUrl, CreateTemplate(descriptionUrl, connection));
                 }
+                template = __templates[descriptionUrl];
             }
-            // Read outside the lock; the key was added above and entries are never removed here.
-            return await __templates[descriptionUrl];
+            // Awaited outside the lock.
+            return await template;
         }
         internal static async Task<Template> CreateTemplate(string descriptionUrl, Connection connection)
         {

@@ -271,6 +271,7 @@ public class OpenSearchProvider : SearchProvider
 	/// <returns></returns>
 	internal async static Task<Template> GetTemplate(string descriptionUrl, Connection connection)
 	{
+		Task<Template> template;
 		lock (__templates)
 		{
 			if (!__templates.ContainsKey(descriptionUrl))
@@ -278,10 +279,11 @@ public class OpenSearchProvider : SearchProvider
 				var loader = CreateTemplate(descriptionUrl, connection);
 				__templates.Add(descriptionUrl, loader);
 			}
+			template = __templates[descriptionUrl];
 		}
 		// Awaited outside the lock; a failed load stays cached and later callers get the same
 		// result.
-		return await __templates[descriptionUrl];
+		return await template;
 	}
 
 	internal async static Task<Template> CreateTemplate(string descriptionUrl, Connection connection)
