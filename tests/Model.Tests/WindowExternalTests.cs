@@ -125,8 +125,31 @@ namespace Model.Tests
             page.Epcm.raiseEvent("ns", "e", "new", null, true, ref result);
 
             page.Epcm.subscribeEventReliable("ns", "e", "cb");
+            page.Epcm.subscribeEventReliable("ns", "e", "cb");   // the same callback again replays nothing
 
             Assert.Equal(new object[] { "new" }, page.Calls.ConvertAll(c => c.Data));
+        }
+
+        [Fact]
+        public void ASubscriberMayUnsubscribeWhileHandlingTheEvent()
+        {
+            var page = new Page();
+            var called = new List<object>();
+            EpcmApi epcm = null;
+            epcm = new TestEpcm(EpcmApi.Features.All, (callback, scope, args) =>
+            {
+                called.Add(callback);
+                epcm.unsubscribeEvent("ns", null, scope);
+                return null;
+            }) { WindowExternal = page.Host };
+            epcm.subscribeEvent("ns", "e", "a", "ns$$e#0");
+            epcm.subscribeEvent("ns", "e", "b", "ns$$e#1");
+            object result = null;
+
+            epcm.InternalRaiseEvent("ns", "e", "data", null, ref result, false, false);
+
+            Assert.Equal(new object[] { "a", "b" }, called);
+            Assert.False(epcm.IsSubscribed("ns", "e"));
         }
 
         [Theory]

@@ -310,8 +310,9 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
                 // namespace or name.
                 string eventId = _subscibedEvents.Add(nameSpace as string, name as string, parA, parB, parC, out newRegistration);
 
-                // Replay History
-                RaiseHistoricalEvent(nameSpace as string, name as string);
+                // Replay History, only for a new registration
+                if (newRegistration)
+                    RaiseHistoricalEvent(nameSpace as string, name as string);
 
                 return eventId;
             }
@@ -395,7 +396,8 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
                 SingleEventRegistrations eventList = _subscibedEvents.Find(nameSpace, name);
                 if (eventList != null && eventList.Count > 0)
                 {
-                    foreach (EventRegistration eventDef in eventList)
+                    // A copy is walked, so a subscriber may subscribe or unsubscribe from its callback.
+                    foreach (EventRegistration eventDef in new List<EventRegistration>(eventList))
                     {
                         // A new event object is built for each subscriber, so a subscriber cannot
                         // alter the object another subscriber receives.
