@@ -337,14 +337,19 @@ namespace com.sap.nw.nwbc.model.api
                             return result;
                         }
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
-                        //Do nothing here
+                        Log.LogException(e, "HttpRuntime -> ShellApi -> GetOptionalArgsFromJsObject -> parse JSON string");
+                    }
+                    // JSON that did not parse or was not an object gives every requested name as null.
+                    foreach (string item in names)
+                    {
+                        result.Add(item, null);
                     }
                 }
             }
             // Reached for dictionary input, and also when the JSON did not parse or was not an
-            // object. In the second case dict is null and an empty dictionary is returned.
+            // object. In the second case dict is null and the requested names added above stay null.
             var dict = (jsObject as Dictionary<string, object>);
             if (dict != null)
             {
@@ -362,24 +367,28 @@ namespace com.sap.nw.nwbc.model.api
 
         /// <summary>
         /// Converts a managed exception into a script Error object in the page window. Without a
-        /// script handler it returns a JSON-like string instead, and it returns null when creating
-        /// the Error object fails.
+        /// script handler it returns a JSON string instead, and it returns null when the handler
+        /// gives no window or creating the Error object fails.
         /// </summary>
         [ComVisible(false)]
         internal static object CreateJsErrorObject(Exception exception, ScriptHandler scriptHandler)
         {
             if (scriptHandler == null)
             {
-                // The values are concatenated without quotes or commas, so this string is not
-                // valid JSON.
-                string jsonException = "{ \"message\": " + exception.Message + " \"name\": " +
-                                       exception.GetType() +
-                                       " \"description\": " + exception.ToString() + " }";
+                // The three values are serialized as a JSON object.
+                string jsonException = new JavaScriptSerializer().Serialize(new Dictionary<string, string>
+                {
+                    { "message", exception.Message }, { "name", exception.GetType().ToString() },
+                    { "description", exception.ToString() }
+                });
                 return jsonException;
             }
-            // Once a handler is given, the window is used without a null check. A null window
-            // throws here, before the try block begins.
+            // A handler that gives no window, e.g. before the page has loaded, yields null.
             object window = scriptHandler.Invoke();
+            if (window == null)
+            {
+                return null;
+            }
             Type typeWindow = window.GetType();
             try
             {

@@ -328,7 +328,7 @@ namespace com.sap.nw.nwbc.model.runtime
                         {
                             // For a JSON string, the parsed object is returned with all of its
                             // keys, plus null entries for requested names it lacks. Invalid JSON,
-                            // or JSON that is not an object, returns the empty dictionary.
+                            // or JSON that is not an object, gives every requested name as null.
                             var parsedOptArgs = new System.Web.Script.Serialization.JavaScriptSerializer().DeserializeObject(jsObject as string);
                             if (parsedOptArgs is Dictionary<string, object>)
                             {
@@ -340,8 +340,13 @@ namespace com.sap.nw.nwbc.model.runtime
                                 return ret;
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            Log.LogException(ex, "HttpRuntime -> ShellApi -> GetOptionalArgsFromJsObject -> parse JSON string");
+                        }
+                        foreach (var name in names)
+                        {
+                            ret.Add(name, null);
                         }
                     }
                 }
@@ -358,15 +363,21 @@ namespace com.sap.nw.nwbc.model.runtime
         {
             if (scriptHandler == null)
             {
-                // The values are joined as they are, without quoting or escaping.
-                string obj = @"{ ""message"": " + exception.Message + @" ""name"": " + exception.GetType().ToString() +
-                " \"description\": " + exception.ToString() + " }";
+                // The three values are serialized as a JSON object.
+                string obj = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(new Dictionary<string, string>
+                {
+                    { "message", exception.Message }, { "name", exception.GetType().ToString() },
+                    { "description", exception.ToString() }
+                });
                 return obj;
             }
 
             object targetInstance = scriptHandler.Invoke();
-            // targetInstance is not checked for null, so a handler that returns null throws here,
-            // outside the try.
+            // A handler that gives no window yields null.
+            if (targetInstance == null)
+            {
+                return null;
+            }
             Type targetType = targetInstance.GetType();
             try
             {

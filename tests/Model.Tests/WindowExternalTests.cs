@@ -152,6 +152,14 @@ namespace Model.Tests
             Assert.False(epcm.IsSubscribed("ns", "e"));
         }
 
+        [Fact]
+        public void AnErrorObjectIsNullWhenTheHandlerGivesNoWindow()
+        {
+            var error = new InvalidOperationException("m");
+            Assert.Null(com.sap.nw.nwbc.model.api.JsHelper.CreateJsErrorObject(error, () => null));
+            Assert.Null(com.sap.nw.nwbc.model.runtime.JsHelper.CreateJsErrorObject(error, () => null));
+        }
+
         [Theory]
         [InlineData("id", true, true)]
         [InlineData("name", false, true)]
