@@ -33,6 +33,8 @@ namespace com.sap.nw.nwbc.model.runtime {
                     return new ConnectionStatus(state, "Connected");
                 case ConnectionState.TryToConnect:
                     return new ConnectionStatus(state, "Try to connect");
+                case ConnectionState.ShutingDown:
+                    return new ConnectionStatus(state, "Shutting down");
                 case ConnectionState.VirtualOnline:
                     return new ConnectionStatus(state, "Virtual Online");
             }

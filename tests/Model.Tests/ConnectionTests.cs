@@ -83,6 +83,13 @@ namespace Model.Tests
         [Fact]
         public void ConnectionsComeFromTheLandscapeAndReloadAfterAReset()
         {
+            var added = new TestRuntime { Services = { _runtime.Services[0] } };
+            added.AddConnection(new Connection("first", added));
+            var renamed = new TestRuntime { Services = { _runtime.Services[0] } };
+            renamed.EvServiceRenamed(new FakeService { Name = "old", Type = NwbcConnectionTypeID.R3 }, null, "R01");
+            Assert.Equal(new[] { "Q01", "first" }, added.Connections.Select(c => c.Name));
+            Assert.Equal(new[] { "Q01", "R01" }, renamed.Connections.Select(c => c.Name));
+
             Assert.Equal(new[] { "Q01" }, _runtime.Connections.Select(c => c.Name));
             Assert.Equal(ConnectionType.FIORI, _runtime.Connections[0].Type);
 
@@ -147,6 +154,7 @@ namespace Model.Tests
 
             Assert.Equal("Online Offline Inactive", string.Join(" ", states));
             Assert.Equal("Inactive {Connection shut down}", connection.Status.ToString());
+            Assert.Equal("ShutingDown {Shutting down}", ConnectionStatus.Default(ConnectionState.ShutingDown).ToString());
         }
 
         [Fact]
@@ -162,6 +170,8 @@ namespace Model.Tests
             Assert.Equal("NO-SID_NO-GUID_", connection.SettingsScope);
             Assert.Equal("Q01_g1_", _runtime.Connections[0].SettingsScope);
             Assert.Equal(LsapiConnectionType.Default, connection.Lsapi.Type);
+            RuntimeServices.LandscapeAccess = null;
+            Assert.False(connection.CreatedByAdmin);
         }
 
         [Fact]
@@ -192,6 +202,7 @@ namespace Model.Tests
             Assert.Equal("off {timeout} given [Api]", connection.ToString());
             connection.Shutdown();
             Assert.Equal("Connection shut down", connection.Status.Details);
+            Assert.Equal("ShutingDown {Shutting down}", Api.ConnectionStatus.Default(Api.ConnectionState.ShutingDown).ToString());
         }
     }
 }

@@ -28,7 +28,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
 
         /// <summary>
         /// Each call builds a new status with the standard text for the state; a state value
-        /// outside the known five throws ArgumentException.
+        /// outside the known six throws ArgumentException.
         /// </summary>
         public static ConnectionStatus Default(ConnectionState state)
         {
@@ -42,6 +42,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
                     return new ConnectionStatus(state, "Connected");
                 case ConnectionState.TryToConnect:
                     return new ConnectionStatus(state, "Try to connect");
+                case ConnectionState.ShutingDown:
+                    return new ConnectionStatus(state, "Shutting down");
                 case ConnectionState.VirtualOnline:
                     return new ConnectionStatus(state, "Virtual Online");
                 default:
