@@ -212,7 +212,7 @@ namespace com.sap.nw.nwbc.model.runtime
         ///	 If true, then this connection should be visible for all users in JouleAdmin, but not in operator mode
         /// </summary>
         public virtual bool CreatedByAdmin => _landscapeService == null ? false
-                                              : (bool)RuntimeServices.LandscapeAccess?.IsCreatedByAdmin(_landscapeService.GUID);
+                                              : RuntimeServices.LandscapeAccess?.IsCreatedByAdmin(_landscapeService.GUID) == true;
 
         public virtual Boolean IsTemporaryConnection
         {
@@ -393,10 +393,10 @@ namespace com.sap.nw.nwbc.model.runtime
             if (compare == null)
                 return false;
 
-            // Equality is decided only by comparing hash codes. Two connections whose hashes
-            // collide are treated as equal, and Equals also changes whenever the hashed fields
-            // change.
-            return this.GetHashCode() == compare.GetHashCode();
+            // Equality compares the fields GetHashCode combines, so it also changes whenever
+            // those fields change.
+            return Name == compare.Name && SystemId == compare.SystemId && Client == compare.Client
+                && Url == compare.Url && LandscapeService?.GUID == compare.LandscapeService?.GUID;
         }
 
         public override String ToString()

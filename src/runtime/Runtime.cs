@@ -57,8 +57,9 @@ namespace com.sap.nw.nwbc.model.runtime
 
         public void AddConnection(Connection connection)
         {
-            // Contains uses Connection.Equals, which compares hash codes, so a connection whose
-            // fields match an existing one is not added twice.
+            // Contains uses Connection.Equals, which compares the hashed fields, so a connection
+            // whose fields match an existing one is not added twice.
+            LoadConnectionsFromLandscape();
             if (!_connectionsFromConfig.Contains(connection))
             {
                 _connectionsFromConfig.Add(connection);
@@ -144,6 +145,7 @@ namespace com.sap.nw.nwbc.model.runtime
                 service.Name = newName;
 
                 Connection connection = CreateConnection(service);
+                LoadConnectionsFromLandscape();
                 _connectionsFromConfig.Add(connection);
             }
             else

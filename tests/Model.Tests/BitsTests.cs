@@ -84,6 +84,7 @@ namespace Model.Tests
                 Assert.Equal("1", Read(OptionsKey, "ShowNoSNCNoSSOMenu"));
                 var bits = new LogonchoiseBits(true);
                 Assert.Equal("07", bits.ToString());
+                Assert.True(bits.IsSncActivated);
 
                 bits.IsSncActivated = false;
                 Assert.Equal("00", bits.ToString());

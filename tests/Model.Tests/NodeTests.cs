@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using com.sap.nw.nwbc.model.node;
@@ -48,7 +49,10 @@ namespace Model.Tests
         public async Task ApiMutableNodeTreeNavigatesToFirstChildWithUrl()
         {
             var root = new A.MutableNode(ApiConn, null, "Root", "root", null, A.CanvasAppType.Empty);
+            var hidden = new A.MutableNode(ApiConn, root, "Hidden", "hidden", "https://h.test/x", A.CanvasAppType.BrowserURL);
+            hidden.Change.IsHidden = true;
             var child = new A.MutableNode(ApiConn, root, "Child", "child", "https://h.test/app", A.CanvasAppType.BrowserURL);
+            root.AddChild(hidden);
             root.AddChild(child);
 
             Assert.Same(child, await root.GetNodeForNavigation());
@@ -98,6 +102,11 @@ namespace Model.Tests
             Assert.NotEqual(a, new MutableNode(other, null, "A", "same", null, CanvasAppType.Empty));
             Assert.NotEqual(a, new MutableNode(Conn, null, "A", "other", null, CanvasAppType.Empty));
             Assert.True(new A.MutableNode(ApiConn, "x") == new A.MutableNode(ApiConn, "x"));
+
+            var viaGuid = new[] { new A.Connection("c2", ApiConn.Runtime), new A.Connection("c3", ApiConn.Runtime) }
+                .Select(c => { c.LandscapeService = new ApiItem { GUID = "g" }; return new A.MutableNode(c, "x"); }).ToList();
+            Assert.Equal(viaGuid[0], viaGuid[1]);
+            Assert.Contains(viaGuid[0], new HashSet<A.Node>(viaGuid.Skip(1)));
         }
 
         [Theory]

@@ -59,6 +59,11 @@ namespace Model.Tests
             Assert.Same(session.Id, session.Id.ToString().FetchSessionId());
             Assert.Null("cs-session:#0".FetchSessionId());
             Assert.Throws<ArgumentNullException>(() => new Session(null));
+
+            for (var i = 0; i < 1000; i++) { new SessionId(); new A.SessionId(); }
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.True(SessionId._createdIds.Count < 500 && A.SessionId._createdIds.Count < 500);
         }
 
         [Fact]

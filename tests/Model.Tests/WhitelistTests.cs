@@ -71,6 +71,8 @@ namespace Model.Tests
         {
             var connection = new WhitelistConnection("empty", null);
             Assert.True(SecurityUtil.IsWhiteListEmpty(connection));
+            Assert.False(SecurityUtil.IsWhiteListEmpty(new WhitelistConnection("other", null, "https://only.test/*")));
+            Assert.True(SecurityUtil.IsWhiteListEmpty(connection));
             Assert.Equal(IsUrlOkResult.Ok, SecurityUtil.IsUrlOkUsingNwbcWhitelist("https://any.test/x", connection));
 
             connection.Entries.Add("https://only.test/*");
