@@ -28,7 +28,7 @@ namespace com.sap.nw.nwbc.model.security
 
         static private readonly Dictionary<Connection, List<FuzzyParsedUrl>> WHITE_LISTS = new Dictionary<Connection, List<FuzzyParsedUrl>>();
 
-        static private bool _isWhiteListEmpty = true;
+        static private readonly Dictionary<Connection, bool> _isWhiteListEmpty = new Dictionary<Connection, bool>();
 
         static private readonly string[] JSCRIPT_DSM_WINDOW_CLOSING_INDICATORS = new string[] { "javascript", "document.close()", "settimeout", "window.close()" };
 
@@ -214,12 +214,12 @@ namespace com.sap.nw.nwbc.model.security
                         // If whitelist is not specified by IDM and there were not entries added via special setting,
                         // add the AllowAll whitelist entry
                         Log<Security>.Debug("Adding AllowAll whitelist entry (as no entries explicitly specified) for '" + conn.Name + "'");
-                        _isWhiteListEmpty = true;
+                        _isWhiteListEmpty[conn] = true;
                         whiteList.Add(new FuzzyParsedUrl("*"));
                     }
                     else
                     {
-                        _isWhiteListEmpty = false;
+                        _isWhiteListEmpty[conn] = false;
                     }
 
                     // This is an add-on to preserve old behavior:
@@ -262,7 +262,8 @@ namespace com.sap.nw.nwbc.model.security
         public static bool IsWhiteListEmpty(Connection connection)
         {
             GetWhitelist(connection);
-            return _isWhiteListEmpty;
+            bool isEmpty;
+            return !_isWhiteListEmpty.TryGetValue(connection, out isEmpty) || isEmpty;
         }
 
         /// <summary>
@@ -273,6 +274,7 @@ namespace com.sap.nw.nwbc.model.security
             if (WHITE_LISTS.Count > 0)
             {
                 WHITE_LISTS.Clear();
+                _isWhiteListEmpty.Clear();
             }
         }
 
