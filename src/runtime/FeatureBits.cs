@@ -58,8 +58,7 @@ namespace com.sap.nw.nwbc.model.runtime
         }
 
         /// <summary>
-        /// A null string leaves the bit array null, so any later Get, Set or ToString throws a
-        /// NullReferenceException.
+        /// A null string gives the default bits of the parameterless constructor, all off.
         /// </summary>
         public FeatureBits(string value)
         {
@@ -107,6 +106,7 @@ namespace com.sap.nw.nwbc.model.runtime
             if (value == null)
             {
                 Log.Error("HttpRuntime: The SupportBits string is NULL");
+                _featuretBits = new System.Collections.BitArray(_MaxSupportBit);
                 return;
             }
             int length = value.Length;

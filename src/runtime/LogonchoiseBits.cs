@@ -31,6 +31,7 @@ namespace com.sap.nw.nwbc.model.runtime
         public LogonchoiseBits(bool isSncActivated)
         {
             _logonChoiseBits = new BitArray(_MaxSupportBit);
+            _isSncActivated = isSncActivated;
             ChangeBits(isSncActivated);
         }
 

@@ -30,7 +30,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
 
         public FeatureBits(string value)
         {
-            // A null string leaves the bit array null, so later Get or Set calls throw.
+            // A null string gives the default bits, all off.
             SetupFromString(value);
         }
 
@@ -62,6 +62,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             if (value == null)
             {
                 Log.Error("HttpRuntime: The SupportBits string is NULL");
+                _featuretBits = new BitArray(_MaxSupportBit);
                 return;
             }
             int len = value.Length;
