@@ -1,5 +1,6 @@
+using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.Threading;
 using com.sap.nw.nwbc.util.trace;
 
 namespace com.sap.nw.nwbc.model.runtime
@@ -17,25 +18,27 @@ namespace com.sap.nw.nwbc.model.runtime
         private static int __idCount;
 
         /// <summary>
-        /// Every instance created is listed here so that FetchSessionId can map a string back to
-        /// its object. The list is static and shared by all threads.
+        /// Every live instance is listed here by its string so that FetchSessionId can map a
+        /// string back to its object. The references are weak, so the list does not keep an id
+        /// alive; it is static, shared by all threads and locked on use.
         /// </summary>
-        internal static List<SessionId> _createdIds = new List<SessionId>();
+        internal static Dictionary<string, WeakReference<SessionId>> _createdIds = new Dictionary<string, WeakReference<SessionId>>();
 
         internal SessionId()
         {
-            _id = "cs-session:#" + ++__idCount;
+            _id = "cs-session:#" + Interlocked.Increment(ref __idCount);
             Log.Debug(" >> Create " + this);
-            _createdIds.Add(this);
+            lock (_createdIds)
+                _createdIds.Add(_id, new WeakReference<SessionId>(this));
         }
 
         /// <summary>
-        /// Removal only happens when the finalizer runs. An instance stays in the list until then,
-        /// and the list's own reference to it keeps it reachable.
+        /// Removal happens when the finalizer runs, once nothing else references the instance.
         /// </summary>
         ~SessionId()
         {
-            _createdIds.Remove(this);
+            lock (_createdIds)
+                _createdIds.Remove(_id);
             Log.Debug(" << Destroy " + this);
         }
 
@@ -63,8 +66,12 @@ namespace com.sap.nw.nwbc.model.runtime
                 return null;
 
             // Matches on the string form of the ID. Null input returns null, and a string not
-            // created in this process also gives null.
-            SessionId result = SessionId._createdIds.FirstOrDefault((SessionId p) => p.ToString() == sessionId);
+            // created in this process, or of an id already collected, also gives null.
+            SessionId result = null;
+            WeakReference<SessionId> reference;
+            lock (SessionId._createdIds)
+                if (SessionId._createdIds.TryGetValue(sessionId, out reference))
+                    reference.TryGetTarget(out result);
 
             return result;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using com.sap.nw.nwbc.util.trace;
 
 namespace com.sap.nw.nwbc.model.api.runtime
@@ -13,21 +14,23 @@ namespace com.sap.nw.nwbc.model.api.runtime
 
         internal SessionId()
         {
-            // Ids count up from 1 per process; the counter is not thread safe, so ids made at the
-            // same time on several threads can repeat.
-            _id = "cs-session:#" + (++__idCount);
+            // Ids count up from 1 per process; the counter is incremented atomically, so ids made
+            // at the same time on several threads stay distinct.
+            _id = "cs-session:#" + Interlocked.Increment(ref __idCount);
 
             Log.Debug(" >> Create " + this);
-            // The list holds a strong reference to every id, so the finalizer that removes it
-            // cannot run while the id is listed.
-            _createdIds.Add(this);
+            // The list holds only a weak reference to every id, so the finalizer that removes it
+            // runs once nothing else references the id.
+            lock (_createdIds)
+                _createdIds.Add(_id, new WeakReference<SessionId>(this));
 
 
         }
 
         ~SessionId()
         {
-            _createdIds.Remove(this);
+            lock (_createdIds)
+                _createdIds.Remove(_id);
 
 
             Log.Debug(" << Destroy " + this);
@@ -41,7 +44,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
         /// <summary>
         /// For Memory Leak checking.
         /// </summary>
-        internal static List<SessionId> _createdIds = new List<SessionId>();
+        internal static Dictionary<String, WeakReference<SessionId>> _createdIds = new Dictionary<String, WeakReference<SessionId>>();
        
 
         private static int __idCount;

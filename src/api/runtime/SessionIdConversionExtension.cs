@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 
 namespace com.sap.nw.nwbc.model.api.runtime
 {
@@ -7,8 +6,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
     {
 
         /// <summary>
-        /// Returns null for a null string, and also when no created id has a matching ToString
-        /// text; the first match wins if several ids render alike.
+        /// Returns null for a null string, and also when no live id has a matching ToString
+        /// text.
         /// </summary>
         internal static SessionId FetchSessionId(this String sessionId)
         {
@@ -17,7 +16,15 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 return null;
             }
 
-            SessionId conversionResult = SessionId._createdIds.FirstOrDefault(p => p.ToString() == sessionId);
+            SessionId conversionResult = null;
+            WeakReference<SessionId> reference;
+            lock (SessionId._createdIds)
+            {
+                if (SessionId._createdIds.TryGetValue(sessionId, out reference))
+                {
+                    reference.TryGetTarget(out conversionResult);
+                }
+            }
             return conversionResult;
         }
     }
