@@ -139,10 +139,10 @@ namespace com.sap.nw.nwbc.model.node
         {
             if (parent != null && await parent.HasChildren())
             {
-                // Skip rarely used entries and get first visible node.
+                // Skip hidden and rarely used entries and get first visible node.
                 foreach (var node in (await parent.GetChildren()))
                 {
-                    if (!node.IsRarelyUsed)
+                    if (!node.IsHidden && !node.IsRarelyUsed)
                     {
                         return node;
                     }
@@ -172,6 +172,7 @@ namespace com.sap.nw.nwbc.model.node
                 {
                     navigateTo = node;
                     url = navigateTo.Url;
+                    level++;
                 }
                 else
                 {
@@ -310,7 +311,9 @@ namespace com.sap.nw.nwbc.model.node
             {
                 int hash = 17;
 
-                hash = hash + Connection.GetHashCode();
+                // the landscape GUID, else the connection, as nodes with equal GUIDs are equal
+                var service = Connection.LandscapeService;
+                hash = hash + (service != null && service.GUID != null ? service.GUID.GetHashCode() : Connection.GetHashCode());
                 return hash * 21 + Id.GetHashCode();
             }
         }

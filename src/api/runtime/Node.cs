@@ -107,7 +107,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 IList<Node> nodes = await parent.GetChildren();
                 foreach (Node child in nodes)
                 {
-                    if (!child.IsRarelyUsed)
+                    if (!child.IsHidden && !child.IsRarelyUsed)
                     {
                         return child;
                     }
@@ -141,8 +141,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             }
 
             // Descends through the first visible children until a node with a URL is found, and
-            // only while the level is at most 2. Level is never increased inside the loop, so the
-            // descent ends on a URL or on a node with no visible child.
+            // only while the level is at most 2; each step down raises the level by one.
             while (!navigationUrl.IsSet() && level <= 2) // Application nodes can have URL = null
             {
                 Node visibleChild = await FirstVisibleChild(navigateTo);
@@ -152,6 +151,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 }
                 navigateTo = visibleChild;
                 navigationUrl = navigateTo.Url;
+                level++;
             }
            
             return navigateTo;
@@ -253,9 +253,10 @@ namespace com.sap.nw.nwbc.model.api.runtime
         /// <summary />
         public sealed override int GetHashCode()
         {
-            // Hashes on the connection and the id only; nodes that are equal through matching
-            // GUIDs on different connections can still hash differently.
-            return (17 + this.Connection.GetHashCode()) * 21 + Id.GetHashCode();
+            // Hashes on the landscape GUID, else the connection, and the id, so nodes that are
+            // equal through matching GUIDs on different connections hash alike.
+            ILandscapeItem service = this.Connection.LandscapeService;
+            return (17 + (service != null && service.GUID != null ? service.GUID.GetHashCode() : this.Connection.GetHashCode())) * 21 + Id.GetHashCode();
         }
 
         /// <summary>
