@@ -76,9 +76,9 @@ namespace com.sap.nw.nwbc.model.node
         {
             Icons _this = this;
 
-            // Matches the Uri's ToString text exactly; a stored entry with a null Uri would throw
-            // here.
-            return _this.Where(nodeIconUri => nodeIconUri.Value.Uri.ToString().Equals(uri)).Select(nodeIconUri => nodeIconUri.Value).FirstOrDefault();
+            // Matches the Uri's ToString text exactly; a stored entry with a null Uri never
+            // matches.
+            return _this.Where(nodeIconUri => nodeIconUri.Value.Uri != null && nodeIconUri.Value.Uri.ToString().Equals(uri)).Select(nodeIconUri => nodeIconUri.Value).FirstOrDefault();
         }
 
         public virtual void InvalidateIconUri(string absoluteUri)
@@ -98,7 +98,7 @@ namespace com.sap.nw.nwbc.model.node
                 {
                     // Updates the Uri of an existing entry in place and reports true even if it
                     // already matched; a missing type or unset url gives false and adds nothing.
-                    if (!_this[type].Uri.ToString().Equals(url))
+                    if (!url.Equals(_this[type].Uri?.ToString()))
                         _this[type].Uri = new Uri(url, UriKind.RelativeOrAbsolute);
 
                     return true;

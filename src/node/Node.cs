@@ -362,13 +362,15 @@ namespace com.sap.nw.nwbc.model.node
             {
                 if (_ignorableQueryParams == null)
                 {
-                    _ignorableQueryParams = new HashSet<string>();
+                    var ignorable = new HashSet<string>();
 
-                    _ignorableQueryParams.Add("sap-language");
-                    _ignorableQueryParams.Add("sap-theme");
-                    _ignorableQueryParams.Add("sap-themeroot");
-                    _ignorableQueryParams.Add("sap-nwbc-context");
-                    _ignorableQueryParams.Add("sap-nwbc-menu-type");
+                    ignorable.Add("sap-language");
+                    ignorable.Add("sap-theme");
+                    ignorable.Add("sap-themeroot");
+                    ignorable.Add("sap-nwbc-context");
+                    ignorable.Add("sap-nwbc-menu-type");
+                    // published only once filled, so a concurrent first call never sees a partial set
+                    _ignorableQueryParams = ignorable;
                 }
 
                 return _ignorableQueryParams;

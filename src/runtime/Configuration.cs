@@ -170,9 +170,9 @@ namespace com.sap.nw.nwbc.model.runtime
 
 
         /// <summary>
-        /// Pairs are separated by ';' and key from value by '='. Entries without '=' are skipped.
-        /// Text after a second '=' in an entry is dropped, e.g. "a=b=c" gives a:b. A duplicate key
-        /// makes Add throw.
+        /// Pairs are separated by ';' and key from value by the first '='. Entries without '=' are
+        /// skipped. Text after a second '=' stays in the value, e.g. "a=b=c" gives a:b=c. A repeated
+        /// key keeps its last value.
         /// </summary>
         private static Dictionary<string, string> SplitToValuePairs(string values)
         {
@@ -182,10 +182,10 @@ namespace com.sap.nw.nwbc.model.runtime
             {
                 if (valuePair.Contains("="))
                 {
-                    var valuePairSeparators = valuePair.Split('=');
+                    var valuePairSeparators = valuePair.Split(new[] { '=' }, 2);
                     string key = valuePairSeparators[0];
                     string value = valuePairSeparators[1];
-                    valuePairs.Add(key, value);
+                    valuePairs[key] = value;
                 }
             }
             return valuePairs;

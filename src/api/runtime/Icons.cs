@@ -114,8 +114,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
         public virtual NodeIconUri GetIconUriByUri(String uri)
         {
             // Comparison is exact and case-sensitive on Uri.ToString(), so a relative stored URI
-            // never matches an absolute query string. An entry whose Uri is null would throw here.
-            return this.Where(pair => pair.Value.Uri.ToString().Equals(uri))
+            // never matches an absolute query string. An entry whose Uri is null never matches.
+            return this.Where(pair => pair.Value.Uri != null && pair.Value.Uri.ToString().Equals(uri))
                 .Select(pair => pair.Value)
                 .FirstOrDefault();
         }
@@ -143,7 +143,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             // Returns true whenever the type is present, whether or not the URI had to be
             // replaced; false means nothing was changed.
             if (url != null && Count > 0 && ContainsKey(type)) {
-                if (!this[type].Uri.ToString().Equals(url))
+                if (!url.Equals(this[type].Uri?.ToString()))
                 {
                     this[type].Uri = new Uri(url, UriKind.RelativeOrAbsolute);
                 }

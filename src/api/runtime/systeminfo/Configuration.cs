@@ -184,15 +184,15 @@ namespace com.sap.nw.nwbc.model.api.runtime.systeminfo
             Dictionary<string, string> themeAttributes = new Dictionary<string, string>();
 
             // The input is parsed as "k1=v1;k2=v2". Tokens without '=' are skipped. In "a=b=c"
-            // only "b" is kept as the value. A duplicate key makes Dictionary.Add throw, and a
-            // null input throws.
+            // "b=c" is kept as the value. A repeated key keeps its last value, and a null input
+            // throws.
             string[] valueTokens = values.Split(';');
             foreach (string valueToken in valueTokens)
             {
                 if (valueToken.Contains("="))
                 {
-                    string[] valuePair = valueToken.Split('=');
-                    themeAttributes.Add(valuePair[0], valuePair[1]);
+                    string[] valuePair = valueToken.Split(new[] { '=' }, 2);
+                    themeAttributes[valuePair[0]] = valuePair[1];
                 }
             }
 
