@@ -139,10 +139,10 @@ namespace com.sap.nw.nwbc.model.node
         {
             if (parent != null && await parent.HasChildren())
             {
-                // Skip rarely used entries and get first visible node.
+                // Skip hidden and rarely used entries and get first visible node.
                 foreach (var node in (await parent.GetChildren()))
                 {
-                    if (!node.IsRarelyUsed)
+                    if (!node.IsHidden && !node.IsRarelyUsed)
                     {
                         return node;
                     }
@@ -172,6 +172,7 @@ namespace com.sap.nw.nwbc.model.node
                 {
                     navigateTo = node;
                     url = navigateTo.Url;
+                    level++;
                 }
                 else
                 {
@@ -310,7 +311,9 @@ namespace com.sap.nw.nwbc.model.node
             {
                 int hash = 17;
 
-                hash = hash + Connection.GetHashCode();
+                // the landscape GUID, else the connection, as nodes with equal GUIDs are equal
+                var service = Connection.LandscapeService;
+                hash = hash + (service != null && service.GUID != null ? service.GUID.GetHashCode() : Connection.GetHashCode());
                 return hash * 21 + Id.GetHashCode();
             }
         }
@@ -359,13 +362,15 @@ namespace com.sap.nw.nwbc.model.node
             {
                 if (_ignorableQueryParams == null)
                 {
-                    _ignorableQueryParams = new HashSet<string>();
+                    var ignorable = new HashSet<string>();
 
-                    _ignorableQueryParams.Add("sap-language");
-                    _ignorableQueryParams.Add("sap-theme");
-                    _ignorableQueryParams.Add("sap-themeroot");
-                    _ignorableQueryParams.Add("sap-nwbc-context");
-                    _ignorableQueryParams.Add("sap-nwbc-menu-type");
+                    ignorable.Add("sap-language");
+                    ignorable.Add("sap-theme");
+                    ignorable.Add("sap-themeroot");
+                    ignorable.Add("sap-nwbc-context");
+                    ignorable.Add("sap-nwbc-menu-type");
+                    // published only once filled, so a concurrent first call never sees a partial set
+                    _ignorableQueryParams = ignorable;
                 }
 
                 return _ignorableQueryParams;
