@@ -1594,9 +1594,10 @@ namespace com.sap.nw.nwbc.model.runtime
 						string lastModified = _inetResponse.GetHeader("Last-Modified");
 						if (lastModified.IsSet())
 						{
-							// Parses with the current culture, not strictly as an RFC 1123 date,
-							// and a value that cannot be parsed throws a FormatException.
-							return Convert.ToDateTime(lastModified);
+							// Parses with the invariant culture, as HTTP dates are English, not
+							// strictly as an RFC 1123 date; a value that cannot be parsed throws a
+							// FormatException.
+							return Convert.ToDateTime(lastModified, System.Globalization.CultureInfo.InvariantCulture);
 						}
 					}
 					return null;
@@ -1641,13 +1642,11 @@ namespace com.sap.nw.nwbc.model.runtime
 						if (responseStream != null)
 						{
 							Log.Verbose("Reading response from stream.");
-							// read stream
-							StreamReader reader = new StreamReader(responseStream);
+							// read stream; the reader leaves the stream open for later GetContentStream calls
+							StreamReader reader = new StreamReader(responseStream, Encoding.UTF8, true, 1024, true);
 							try
 							{
-								// ReadToEnd runs only once; the string is cached. After reading,
-								// the stream is closed together with the reader, so a later
-								// GetContentStream returns a disposed stream.
+								// ReadToEnd runs only once; the string is cached.
 								_contentString = reader.ReadToEnd();
 							}
 							catch (Exception ex)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -134,6 +135,7 @@ namespace Model.Tests
         public HttpStatusCode Status;
         public bool Ok;
         public string Content;
+        public long Length;
         public DateTime? LastModified;
         public List<CookieData> Cookies;
         public string AbortReason;
@@ -141,13 +143,13 @@ namespace Model.Tests
         public static Reply Of(WebUtil.ResponseData r)
         {
             using (r)
-                return new Reply { Status = r.StatusCode, Ok = r.IsSuccessful, Content = r.ContentString, LastModified = r.LastModified, Cookies = r.Cookies, AbortReason = r.AbortReason };
+                return new Reply { Status = r.StatusCode, Ok = r.IsSuccessful, Content = r.ContentString, Length = r.ContentLength, LastModified = r.LastModified, Cookies = r.Cookies, AbortReason = r.AbortReason };
         }
 
         public static Reply Of(Api.WebUtil.ResponseData r)
         {
             using (r)
-                return new Reply { Status = r.StatusCode, Ok = r.IsSuccessful, Content = r.ContentString, LastModified = r.LastModified, Cookies = r.Cookies, AbortReason = r.AbortReason };
+                return new Reply { Status = r.StatusCode, Ok = r.IsSuccessful, Content = r.ContentString, Length = r.ContentLength, LastModified = r.LastModified, Cookies = r.Cookies, AbortReason = r.AbortReason };
         }
 
         public delegate Task<Reply> Sender(string url, string method = "GET", string data = null, int timeout = 120000);
@@ -240,6 +242,12 @@ namespace Model.Tests
                     LoopbackServer.Write(c, "cookies: " + c.Request.Headers["Cookie"]);
                     break;
                 case "/auth": LoopbackServer.Write(c, "login", 401); break;
+                case "/loop": LoopbackServer.Redirect(c, 302, "/loop"); break;
+                case "/sso":
+                    c.Response.ContentType = "text/html";
+                    c.Response.AppendCookie(new Cookie("sap-ssolist", "1", "/"));
+                    LoopbackServer.Write(c, "<html/>");
+                    break;
                 case "/slow": Task.Delay(3000).Wait(); LoopbackServer.Write(c, "late"); break;
                 default: LoopbackServer.Write(c, "no", 404); break;
             }
@@ -255,10 +263,15 @@ namespace Model.Tests
             {
                 foreach (var sender in Reply.Senders())
                 {
+                    // a culture with another calendar reads the HTTP date all the same
+                    var culture = CultureInfo.CurrentCulture;
+                    CultureInfo.CurrentCulture = new CultureInfo("th-TH");
                     var get = await sender.Value(server.Url + "get");
+                    CultureInfo.CurrentCulture = culture;
                     Assert.Equal(HttpStatusCode.OK, get.Status);
                     Assert.True(get.Ok);
                     Assert.Equal("hello", get.Content);
+                    Assert.Equal(5, get.Length);
                     Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc), get.LastModified.Value.ToUniversalTime());
 
                     Assert.Equal("POST a=1", (await sender.Value(server.Url + "echo", "POST", "a=1")).Content);
@@ -304,6 +317,24 @@ namespace Model.Tests
                     Assert.False(slow.Ok);
                     if (useWinInet)
                         Assert.StartsWith("timeout", slow.AbortReason);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task RedirectCycleAndRepeatedSsoListEnd()
+        {
+            UseWinInet(true);
+            using (var server = Backend())
+            {
+                foreach (var sender in Reply.Senders())
+                {
+                    foreach (string path in new[] { "loop", "sso" })
+                    {
+                        var reply = sender.Value(server.Url + path);
+                        Assert.Same(reply, await Task.WhenAny(reply, Task.Delay(10000)));
+                        Assert.Equal(path == "loop" ? HttpStatusCode.Found : HttpStatusCode.OK, (await reply).Status);
+                    }
                 }
             }
         }

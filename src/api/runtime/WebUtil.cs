@@ -1587,9 +1587,9 @@ namespace com.sap.nw.nwbc.model.api.runtime
                         var lastModified = _inetResponse.GetHeader("Last-Modified");
                         if (lastModified.IsSet())
                         {
-                            // The Last-Modified header is parsed with the current culture's date
-                            // rules.
-                            return Convert.ToDateTime(lastModified);
+                            // The Last-Modified header is parsed with the invariant culture's
+                            // date rules, as HTTP dates are English.
+                            return Convert.ToDateTime(lastModified, System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                     return null;
@@ -1628,9 +1628,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
                         if (responseStream != null)
                         {
                             Log.Verbose(@"Reading response from stream.");
-                            // Disposing the reader also disposes the content stream, so later
-                            // GetContentStream calls return a disposed stream.
-                            using (StreamReader reader = new StreamReader(responseStream))
+                            // The reader leaves the content stream open for later GetContentStream calls.
+                            using (StreamReader reader = new StreamReader(responseStream, Encoding.UTF8, true, 1024, true))
                             {
                                 try
                                 {
