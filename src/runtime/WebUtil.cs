@@ -1088,6 +1088,7 @@ namespace com.sap.nw.nwbc.model.runtime
 
 				// create winInetRequest with url and method
 				bool redirected = false;
+				int redirectCount = 0;
 				WinInetHttpResponse response = null;
 				do
 				{
@@ -1100,7 +1101,8 @@ namespace com.sap.nw.nwbc.model.runtime
 
 					CommMessageRecorder.Instance.OnHttpRequestStarting(winInetRequest);
 
-					// call winInet request
+					// call winInet request; a redirect response it replaces is closed first
+					response?.Close();
 					response = await winInetRequest.SendAsync(timeout, syncCookiesBeforeSend, addResponseCookiesToStore, !mandatory, allowProtocolSwitch, cancellationToken, ignoreCertificateIssues);
 
 					CommMessageRecorder.Instance.OnHttpResponseReceived(response, winInetRequest);
@@ -1122,10 +1124,11 @@ namespace com.sap.nw.nwbc.model.runtime
 								if (xmlDownloadTask != null)
 								{
 									// Blocks the async method until the browser download finishes;
-									// the HTML response is not closed before the new response
-									// object replaces it.
+									// the HTML response is closed before the new response object
+									// replaces it.
 									xmlDownloadTask.Wait();
 									var xmlContent = xmlDownloadTask.Result;
+									response.Close();
 									return new WinInetHttpResponse(xmlContent);
 								}
 							}
@@ -1202,7 +1205,7 @@ namespace com.sap.nw.nwbc.model.runtime
 						response.Cookies.AddRange(cookies);
 					}
 
-				} while (redirected);
+				} while (redirected && ++redirectCount < _maxRedirectCount);
 
 
 				return response;
@@ -1243,9 +1246,10 @@ namespace com.sap.nw.nwbc.model.runtime
 				// create winInetRequest with url and method
 				List<CookieData> cookies = new List<CookieData>();
 				// The loop repeats as long as every response is an HTML 200 carrying
-				// "sap-ssolist", and it has no upper bound. Unlike the async version, it neither
-				// follows redirects nor checks whether the URI is null.
+				// "sap-ssolist", up to _maxRedirectCount passes in total. Unlike the async version,
+				// it neither follows redirects nor checks whether the URI is null.
 				bool resetCookies = true;
+				int requestCounter = 0;
 				while (resetCookies)
 				{
 					WinInetHttpRequest winInetRequest = CreateWinInetHttpRequest(uri, connection, requestMethod, postBody);
@@ -1259,7 +1263,7 @@ namespace com.sap.nw.nwbc.model.runtime
 					CommMessageRecorder.Instance.OnHttpResponseReceived(wininethttpResponse, winInetRequest);
 
 					resetCookies = false;
-					if (wininethttpResponse.StatusCode == HttpStatusCode.OK)
+					if (wininethttpResponse.StatusCode == HttpStatusCode.OK && ++requestCounter < _maxRedirectCount)
 					{
 						string contentType = wininethttpResponse.GetHeader("content-type");
 						if (contentType != null && contentType.Contains("text/html"))

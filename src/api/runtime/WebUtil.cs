@@ -1250,6 +1250,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                                 // dropped.
                                 task.Wait();
                                 string result = task.Result;
+                                response.Close();
                                 return new WinInetHttpResponse(result);
                             }
                         }
@@ -1348,9 +1349,9 @@ namespace com.sap.nw.nwbc.model.api.runtime
 
                 List<CookieData> cookies = new List<CookieData>();
                 bool handleHTML = true;
-                // The loop repeats as long as each reply is HTML carrying an sap-ssolist cookie.
-                // No retry limit is set, so a server that keeps answering this way keeps the loop
-                // running.
+                int requestCount = 0;
+                // The loop repeats as long as each reply is HTML carrying an sap-ssolist cookie,
+                // up to _maxRedirectCount requests in total; the last reply is then returned.
                 while (handleHTML)
                 {
                     var request = CreateWinInetHttpRequest(uri, connection, requestMethod, postBody);
@@ -1359,7 +1360,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                     response = request.Send(timeout, syncCookiesBeforeSend, addResponseCookiesToStore, !mandatory, allowProtocolSwitch, cancellationToken, ignoreCertificateIssues);
                     CommMessageRecorder.Instance.OnHttpResponseReceived(response, request);
                     handleHTML = false;
-                    if (response.StatusCode == HttpStatusCode.OK)
+                    if (response.StatusCode == HttpStatusCode.OK && ++requestCount < _maxRedirectCount)
                     {
                         string responseContentType = response.GetHeader("content-type");
                         if (responseContentType?.Contains("text/html") == true)
