@@ -685,9 +685,6 @@ namespace com.sap.nw.nwbc.model.runtime
 				RuntimeServices.Connections?.EnhanceRequestWithHeaderSettings(connection, ref request);
 			}
 
-			// Enhance Request with Post Data
-			EnhanceRequestWithPostData(postBodyData, ref request);
-
 			if (UseWinHttpForProxyDetection)
 			{
 				var proxy = request.Proxy;
@@ -701,6 +698,9 @@ namespace com.sap.nw.nwbc.model.runtime
 			{
 				Log.Verbose("Proxy detection without WinHttp. Setting 'UseWinHttpForProxyDetection' is set to false (default)");
 			}
+
+			// Enhance Request with Post Data, after the proxy is settled, as it opens the request stream
+			EnhanceRequestWithPostData(postBodyData, ref request);
 
 			return request;
 		}

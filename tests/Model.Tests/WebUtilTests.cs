@@ -370,6 +370,38 @@ namespace Model.Tests
             }
         }
 
+        /// <summary>A proxy for every URL, so that the system's choice differs from it.</summary>
+        private class AnyUrlProxy : IWebProxy
+        {
+            public Uri Address;
+            public ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) => Address;
+            public bool IsBypassed(Uri host) => false;
+        }
+
+        [Fact]
+        public void PostTakesTheProxyDetectedOverWinHttp()
+        {
+            UseWinInet(false);
+            var proxy = WebRequest.DefaultWebProxy;
+            WebUtil.UseWinHttpForProxyDetection = Api.WebUtil.UseWinHttpForProxyDetection = true;
+            try
+            {
+                using (var server = Backend())
+                {
+                    // the server plays the proxy too, so the request goes through whichever is taken
+                    WebRequest.DefaultWebProxy = new AnyUrlProxy { Address = new Uri(server.Url) };
+                    Assert.Equal("POST a=1", Reply.Of(WebUtil.SendHttpRequest(server.Url + "echo", requestData: "a=1")).Content);
+                    Assert.Equal("POST a=1", Reply.Of(Api.WebUtil.SendHttpRequest(server.Url + "echo", requestData: "a=1")).Content);
+                }
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+                WebUtil.UseWinHttpForProxyDetection = Api.WebUtil.UseWinHttpForProxyDetection = false;
+            }
+        }
+
         [Fact]
         public async Task ContextIdCookieIsLeftOutWhenFiltered()
         {

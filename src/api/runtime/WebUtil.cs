@@ -785,10 +785,6 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 connection.EnhanceRequestWithHeaderSettings(ref request);
             }
 
-            // The body is written here, so the request stream is opened now. The later proxy
-            // change in this method happens after the stream was requested.
-            EnhanceRequestWithPostData(postBodyData, ref request);
-
             if (UseWinHttpForProxyDetection)
             {
                 IWebProxy requestProxy = request.Proxy;
@@ -803,6 +799,9 @@ namespace com.sap.nw.nwbc.model.api.runtime
             {
                 Log.Verbose("Proxy detection without WinHttp. Setting 'UseWinHttpForProxyDetection' is set to false (default)");
             }
+
+            // The body is written last, as it opens the request stream, which fixes the proxy.
+            EnhanceRequestWithPostData(postBodyData, ref request);
 
             return request;
         }
