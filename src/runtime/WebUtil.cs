@@ -227,6 +227,8 @@ namespace com.sap.nw.nwbc.model.runtime
 							{
 								repeatWithProxyCredentials = ProxyCredentialsNeeded(connection);
 							}
+							// Closed here, or the error response keeps its connection busy.
+							errorResponse.Close();
 						}
 					}
 					catch (Exception ex)
@@ -300,7 +302,9 @@ namespace com.sap.nw.nwbc.model.runtime
 							}
 						}
 
-						if (response != null)
+						// Only a response that the next pass replaces is closed here; the one
+						// handed to the caller is closed when its ResponseData is disposed.
+						if (response != null && repeatWithRedirect && requestCounter + 1 < _maxRedirectCount)
 						{
 							response.Close();
 						}
@@ -744,6 +748,7 @@ namespace com.sap.nw.nwbc.model.runtime
 					catch (Exception ex)
 					{
                         Log.Warn(ex, "WebUtil: EnhanceRequestWithPostData");
+                        throw;
                     }
 					charactorSet1Stream.Flush();
 					charactorSet1Stream.Close();
@@ -1677,9 +1682,8 @@ namespace com.sap.nw.nwbc.model.runtime
 			/// <returns>MemoryStream</returns>
 			public MemoryStream GetContentStream(bool takeOwnership = false)
 			{
-				// Every call resets ownership, so a later call without the flag gives disposal
-				// back to this object.
-				_disposeContentStream = !takeOwnership;
+				// Once a caller took ownership, a later call without the flag keeps it.
+				_disposeContentStream = _disposeContentStream && !takeOwnership;
 
 				/* read the stream from WinInet Response */
 				if (_contentStream == null && StatusCode != HttpStatusCode.BadRequest && _inetResponse != null)

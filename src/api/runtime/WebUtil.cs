@@ -302,6 +302,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
                                 // resend with proxy credentials
                                 resendWithProxyAuth = ProxyCredentialsNeeded(connection);
                             }
+                            // Closed here, or the error response keeps its connection busy.
+                            wexRes.Close();
                         }
                     }
                     catch (Exception e)
@@ -375,10 +377,11 @@ namespace com.sap.nw.nwbc.model.api.runtime
                             }
                         }
 
-                        if (response != null)
+                        if (response != null && redirect && redirectCount + 1 < _maxRedirectCount)
                         {
-                            // The response is closed on every pass, including the successful one.
-                            // That is why the body is copied into responseData before the return.
+                            // Only a response that the next pass replaces is closed here. The one
+                            // handed to the caller, whose body is already copied into
+                            // responseData, is closed when its ResponseData is disposed.
                             response.Close();
                         }
                     }
@@ -847,6 +850,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                     catch (Exception e)
                     {
                         Log.Warn(e, "WebUtil: EnhanceRequestWithPostData");
+                        throw;
                     }
 
                     requestStream.Flush();
@@ -1652,13 +1656,13 @@ namespace com.sap.nw.nwbc.model.api.runtime
             }
 
             /// <summary>
-            /// Passing takeOwnership true stops Dispose from closing the stream. Each call resets
-            /// that choice, so the last call decides. Position is reset to 0 on every call, so each
+            /// Passing takeOwnership true stops Dispose from closing the stream; a later call
+            /// without the flag keeps that choice. Position is reset to 0 on every call, so each
             /// caller reads from the start.
             /// </summary>
             public MemoryStream GetContentStream(bool takeOwnership = false)
             {
-                _disposeContentStream = !takeOwnership;
+                _disposeContentStream = _disposeContentStream && !takeOwnership;
                 // WinInet bodies are copied into memory on first access, and gzip-encoded ones are
                 // decompressed while copying. A failed copy leaves a partial or empty stream that
                 // is still returned.
