@@ -158,6 +158,9 @@ namespace Model.Tests
             var rt = new TestApiRuntime();
             var connections = new[]
             {
+                // another port, a longer host name: not the host of any URL below
+                new A.Connection("port", rt) { Url = "https://h.test:8443/sap/bc/ui2/flp", Type = A.ConnectionType.FIORI },
+                new A.Connection("longer", rt) { Url = "https://h.testing/sap/bc/ui2/flp", Type = A.ConnectionType.FIORI },
                 new A.Connection("fiori", rt) { Url = "https://h.test/sap/bc/ui2/flp?sap-client=100", Client = "100", Type = A.ConnectionType.FIORI },
                 new A.Connection("abap", rt) { Url = "https://h.test/sap/bc/gui/sap/its/webgui", Client = "200", Type = A.ConnectionType.ABAP },
             };

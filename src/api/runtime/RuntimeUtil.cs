@@ -495,10 +495,12 @@ namespace com.sap.nw.nwbc.model.api.runtime
 
                             Log<Ambits.Runtime>.Verbose("Name = " + c.Name + "; URL = " + cUrl);
 
-                            // A connection matches by either the URL as written or the
-                            // DNS-resolved host, so short and full host names both fit.
-                            bool sameHost = cUrl.ToLowerInvariant().StartsWith(urlAuthority) ||
-                                            cUrl.ToLowerInvariant().StartsWith(resolvedServer);
+                            // A connection matches by either the URL's authority or the
+                            // DNS-resolved host with its port, so short and full host names both
+                            // fit; another port or a longer host name does not.
+                            Uri cUri = new Uri(cUrl);
+                            bool sameHost = cUri.GetLeftPart(UriPartial.Authority).ToLowerInvariant() == urlAuthority ||
+                                            (cUri.Scheme + "://" + cUri.Host + ":" + cUri.Port).ToLowerInvariant() == resolvedServer;
                             if (!sameHost)
                             {
                                 Log<Ambits.Runtime>.Verbose("Host does not fit !!!");
