@@ -192,14 +192,17 @@ namespace com.sap.nw.nwbc.model.runtime
         }
 
         /// <summary>
-        /// This reads _dialogTexts without the lock used by its writers.
+        /// This reads _dialogTexts under the lock used by its writers.
         /// </summary>
         public string DialogTexts()
         {
             var retString = "";
-            foreach (var keyValu in _dialogTexts)
+            lock (_dialogTexts)
             {
-                retString += keyValu.ToString();
+                foreach (var keyValu in _dialogTexts)
+                {
+                    retString += keyValu.ToString();
+                }
             }
 
             return retString;
@@ -291,14 +294,17 @@ namespace com.sap.nw.nwbc.model.runtime
                 message = message.Substring(0, message.IndexOf('%'));
 
             bool messageFound = false;
-            foreach (var dialogText in _dialogTexts)
+            lock (_dialogTexts)
             {
-                // An empty search text is a substring of every key, so it matches whenever any
-                // dialog was recorded.
-                if (dialogText.Key.Contains(message))
+                foreach (var dialogText in _dialogTexts)
                 {
-                    messageFound = true;
-                    break;
+                    // An empty search text is a substring of every key, so it matches whenever any
+                    // dialog was recorded.
+                    if (dialogText.Key.Contains(message))
+                    {
+                        messageFound = true;
+                        break;
+                    }
                 }
             }
 

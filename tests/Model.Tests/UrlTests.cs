@@ -137,7 +137,7 @@ namespace Model.Tests
             var named = new A.Connection("c", new TestApiRuntime()) { Url = "https://h.test/a", Type = A.ConnectionType.FIORI };
             Assert.Equal("https://h.test/a", A.RuntimeUtil.GetConnectionUrl(named));
             Assert.Null(A.RuntimeUtil.GetConnectionUrl(new A.Connection("", new TestApiRuntime()) { Url = "u" }));
-            Assert.Equal("&sap-nwbc-connection-type=1&sap-nwbc-login-url=https://h.test/a", A.RuntimeUtil.GetConnectionTypeAndUrl(named));
+            Assert.Equal("&sap-nwbc-connection-type=1&sap-nwbc-login-url=https%3A%2F%2Fh.test%2Fa", A.RuntimeUtil.GetConnectionTypeAndUrl(named));
             Assert.Null(A.RuntimeUtil.GetConnectionTypeAndUrl(null));
         }
     }

@@ -835,10 +835,10 @@ namespace com.sap.nw.nwbc.model.api.runtime
         public static string GetConnectionTypeAndUrl(Connection connection)
         {
             // Both parts start with "&", so the result is meant to follow an existing query; the
-            // login URL is not escaped.
+            // login URL is escaped, so its own query stays within the parameter.
             var result = (null == connection)? null :
                 "&sap-nwbc-connection-type=" + connection.Type.ToBackendConnectionType() +
-                "&sap-nwbc-login-url=" + connection.Url;
+                "&sap-nwbc-login-url=" + Uri.EscapeDataString(connection.Url);
 
             return result;
         }
