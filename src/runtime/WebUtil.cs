@@ -227,6 +227,8 @@ namespace com.sap.nw.nwbc.model.runtime
 							{
 								repeatWithProxyCredentials = ProxyCredentialsNeeded(connection);
 							}
+							// Closed here, or the error response keeps its connection busy.
+							errorResponse.Close();
 						}
 					}
 					catch (Exception ex)
@@ -300,7 +302,9 @@ namespace com.sap.nw.nwbc.model.runtime
 							}
 						}
 
-						if (response != null)
+						// Only a response that the next pass replaces is closed here; the one
+						// handed to the caller is closed when its ResponseData is disposed.
+						if (response != null && repeatWithRedirect && requestCounter + 1 < _maxRedirectCount)
 						{
 							response.Close();
 						}
@@ -685,9 +689,6 @@ namespace com.sap.nw.nwbc.model.runtime
 				RuntimeServices.Connections?.EnhanceRequestWithHeaderSettings(connection, ref request);
 			}
 
-			// Enhance Request with Post Data
-			EnhanceRequestWithPostData(postBodyData, ref request);
-
 			if (UseWinHttpForProxyDetection)
 			{
 				var proxy = request.Proxy;
@@ -701,6 +702,9 @@ namespace com.sap.nw.nwbc.model.runtime
 			{
 				Log.Verbose("Proxy detection without WinHttp. Setting 'UseWinHttpForProxyDetection' is set to false (default)");
 			}
+
+			// Enhance Request with Post Data, after the proxy is settled, as it opens the request stream
+			EnhanceRequestWithPostData(postBodyData, ref request);
 
 			return request;
 		}
@@ -744,6 +748,7 @@ namespace com.sap.nw.nwbc.model.runtime
 					catch (Exception ex)
 					{
                         Log.Warn(ex, "WebUtil: EnhanceRequestWithPostData");
+                        throw;
                     }
 					charactorSet1Stream.Flush();
 					charactorSet1Stream.Close();
@@ -1088,6 +1093,7 @@ namespace com.sap.nw.nwbc.model.runtime
 
 				// create winInetRequest with url and method
 				bool redirected = false;
+				int redirectCount = 0;
 				WinInetHttpResponse response = null;
 				do
 				{
@@ -1100,7 +1106,8 @@ namespace com.sap.nw.nwbc.model.runtime
 
 					CommMessageRecorder.Instance.OnHttpRequestStarting(winInetRequest);
 
-					// call winInet request
+					// call winInet request; a redirect response it replaces is closed first
+					response?.Close();
 					response = await winInetRequest.SendAsync(timeout, syncCookiesBeforeSend, addResponseCookiesToStore, !mandatory, allowProtocolSwitch, cancellationToken, ignoreCertificateIssues);
 
 					CommMessageRecorder.Instance.OnHttpResponseReceived(response, winInetRequest);
@@ -1122,10 +1129,11 @@ namespace com.sap.nw.nwbc.model.runtime
 								if (xmlDownloadTask != null)
 								{
 									// Blocks the async method until the browser download finishes;
-									// the HTML response is not closed before the new response
-									// object replaces it.
+									// the HTML response is closed before the new response object
+									// replaces it.
 									xmlDownloadTask.Wait();
 									var xmlContent = xmlDownloadTask.Result;
+									response.Close();
 									return new WinInetHttpResponse(xmlContent);
 								}
 							}
@@ -1202,7 +1210,7 @@ namespace com.sap.nw.nwbc.model.runtime
 						response.Cookies.AddRange(cookies);
 					}
 
-				} while (redirected);
+				} while (redirected && ++redirectCount < _maxRedirectCount);
 
 
 				return response;
@@ -1243,9 +1251,10 @@ namespace com.sap.nw.nwbc.model.runtime
 				// create winInetRequest with url and method
 				List<CookieData> cookies = new List<CookieData>();
 				// The loop repeats as long as every response is an HTML 200 carrying
-				// "sap-ssolist", and it has no upper bound. Unlike the async version, it neither
-				// follows redirects nor checks whether the URI is null.
+				// "sap-ssolist", up to _maxRedirectCount passes in total. Unlike the async version,
+				// it neither follows redirects nor checks whether the URI is null.
 				bool resetCookies = true;
+				int requestCounter = 0;
 				while (resetCookies)
 				{
 					WinInetHttpRequest winInetRequest = CreateWinInetHttpRequest(uri, connection, requestMethod, postBody);
@@ -1259,7 +1268,7 @@ namespace com.sap.nw.nwbc.model.runtime
 					CommMessageRecorder.Instance.OnHttpResponseReceived(wininethttpResponse, winInetRequest);
 
 					resetCookies = false;
-					if (wininethttpResponse.StatusCode == HttpStatusCode.OK)
+					if (wininethttpResponse.StatusCode == HttpStatusCode.OK && ++requestCounter < _maxRedirectCount)
 					{
 						string contentType = wininethttpResponse.GetHeader("content-type");
 						if (contentType != null && contentType.Contains("text/html"))
@@ -1594,9 +1603,10 @@ namespace com.sap.nw.nwbc.model.runtime
 						string lastModified = _inetResponse.GetHeader("Last-Modified");
 						if (lastModified.IsSet())
 						{
-							// Parses with the current culture, not strictly as an RFC 1123 date,
-							// and a value that cannot be parsed throws a FormatException.
-							return Convert.ToDateTime(lastModified);
+							// Parses with the invariant culture, as HTTP dates are English, not
+							// strictly as an RFC 1123 date; a value that cannot be parsed throws a
+							// FormatException.
+							return Convert.ToDateTime(lastModified, System.Globalization.CultureInfo.InvariantCulture);
 						}
 					}
 					return null;
@@ -1641,13 +1651,11 @@ namespace com.sap.nw.nwbc.model.runtime
 						if (responseStream != null)
 						{
 							Log.Verbose("Reading response from stream.");
-							// read stream
-							StreamReader reader = new StreamReader(responseStream);
+							// read stream; the reader leaves the stream open for later GetContentStream calls
+							StreamReader reader = new StreamReader(responseStream, Encoding.UTF8, true, 1024, true);
 							try
 							{
-								// ReadToEnd runs only once; the string is cached. After reading,
-								// the stream is closed together with the reader, so a later
-								// GetContentStream returns a disposed stream.
+								// ReadToEnd runs only once; the string is cached.
 								_contentString = reader.ReadToEnd();
 							}
 							catch (Exception ex)
@@ -1674,9 +1682,8 @@ namespace com.sap.nw.nwbc.model.runtime
 			/// <returns>MemoryStream</returns>
 			public MemoryStream GetContentStream(bool takeOwnership = false)
 			{
-				// Every call resets ownership, so a later call without the flag gives disposal
-				// back to this object.
-				_disposeContentStream = !takeOwnership;
+				// Once a caller took ownership, a later call without the flag keeps it.
+				_disposeContentStream = _disposeContentStream && !takeOwnership;
 
 				/* read the stream from WinInet Response */
 				if (_contentStream == null && StatusCode != HttpStatusCode.BadRequest && _inetResponse != null)

@@ -137,7 +137,7 @@ namespace Model.Tests
             var named = new A.Connection("c", new TestApiRuntime()) { Url = "https://h.test/a", Type = A.ConnectionType.FIORI };
             Assert.Equal("https://h.test/a", A.RuntimeUtil.GetConnectionUrl(named));
             Assert.Null(A.RuntimeUtil.GetConnectionUrl(new A.Connection("", new TestApiRuntime()) { Url = "u" }));
-            Assert.Equal("&sap-nwbc-connection-type=1&sap-nwbc-login-url=https://h.test/a", A.RuntimeUtil.GetConnectionTypeAndUrl(named));
+            Assert.Equal("&sap-nwbc-connection-type=1&sap-nwbc-login-url=https%3A%2F%2Fh.test%2Fa", A.RuntimeUtil.GetConnectionTypeAndUrl(named));
             Assert.Null(A.RuntimeUtil.GetConnectionTypeAndUrl(null));
         }
     }
@@ -158,6 +158,9 @@ namespace Model.Tests
             var rt = new TestApiRuntime();
             var connections = new[]
             {
+                // another port, a longer host name: not the host of any URL below
+                new A.Connection("port", rt) { Url = "https://h.test:8443/sap/bc/ui2/flp", Type = A.ConnectionType.FIORI },
+                new A.Connection("longer", rt) { Url = "https://h.testing/sap/bc/ui2/flp", Type = A.ConnectionType.FIORI },
                 new A.Connection("fiori", rt) { Url = "https://h.test/sap/bc/ui2/flp?sap-client=100", Client = "100", Type = A.ConnectionType.FIORI },
                 new A.Connection("abap", rt) { Url = "https://h.test/sap/bc/gui/sap/its/webgui", Client = "200", Type = A.ConnectionType.ABAP },
             };

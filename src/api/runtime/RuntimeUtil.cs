@@ -495,10 +495,12 @@ namespace com.sap.nw.nwbc.model.api.runtime
 
                             Log<Ambits.Runtime>.Verbose("Name = " + c.Name + "; URL = " + cUrl);
 
-                            // A connection matches by either the URL as written or the
-                            // DNS-resolved host, so short and full host names both fit.
-                            bool sameHost = cUrl.ToLowerInvariant().StartsWith(urlAuthority) ||
-                                            cUrl.ToLowerInvariant().StartsWith(resolvedServer);
+                            // A connection matches by either the URL's authority or the
+                            // DNS-resolved host with its port, so short and full host names both
+                            // fit; another port or a longer host name does not.
+                            Uri cUri = new Uri(cUrl);
+                            bool sameHost = cUri.GetLeftPart(UriPartial.Authority).ToLowerInvariant() == urlAuthority ||
+                                            (cUri.Scheme + "://" + cUri.Host + ":" + cUri.Port).ToLowerInvariant() == resolvedServer;
                             if (!sameHost)
                             {
                                 Log<Ambits.Runtime>.Verbose("Host does not fit !!!");
@@ -833,10 +835,10 @@ namespace com.sap.nw.nwbc.model.api.runtime
         public static string GetConnectionTypeAndUrl(Connection connection)
         {
             // Both parts start with "&", so the result is meant to follow an existing query; the
-            // login URL is not escaped.
+            // login URL is escaped, so its own query stays within the parameter.
             var result = (null == connection)? null :
                 "&sap-nwbc-connection-type=" + connection.Type.ToBackendConnectionType() +
-                "&sap-nwbc-login-url=" + connection.Url;
+                "&sap-nwbc-login-url=" + Uri.EscapeDataString(connection.Url);
 
             return result;
         }

@@ -302,6 +302,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
                                 // resend with proxy credentials
                                 resendWithProxyAuth = ProxyCredentialsNeeded(connection);
                             }
+                            // Closed here, or the error response keeps its connection busy.
+                            wexRes.Close();
                         }
                     }
                     catch (Exception e)
@@ -375,10 +377,11 @@ namespace com.sap.nw.nwbc.model.api.runtime
                             }
                         }
 
-                        if (response != null)
+                        if (response != null && redirect && redirectCount + 1 < _maxRedirectCount)
                         {
-                            // The response is closed on every pass, including the successful one.
-                            // That is why the body is copied into responseData before the return.
+                            // Only a response that the next pass replaces is closed here. The one
+                            // handed to the caller, whose body is already copied into
+                            // responseData, is closed when its ResponseData is disposed.
                             response.Close();
                         }
                     }
@@ -785,10 +788,6 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 connection.EnhanceRequestWithHeaderSettings(ref request);
             }
 
-            // The body is written here, so the request stream is opened now. The later proxy
-            // change in this method happens after the stream was requested.
-            EnhanceRequestWithPostData(postBodyData, ref request);
-
             if (UseWinHttpForProxyDetection)
             {
                 IWebProxy requestProxy = request.Proxy;
@@ -803,6 +802,9 @@ namespace com.sap.nw.nwbc.model.api.runtime
             {
                 Log.Verbose("Proxy detection without WinHttp. Setting 'UseWinHttpForProxyDetection' is set to false (default)");
             }
+
+            // The body is written last, as it opens the request stream, which fixes the proxy.
+            EnhanceRequestWithPostData(postBodyData, ref request);
 
             return request;
         }
@@ -848,6 +850,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                     catch (Exception e)
                     {
                         Log.Warn(e, "WebUtil: EnhanceRequestWithPostData");
+                        throw;
                     }
 
                     requestStream.Flush();
@@ -1250,6 +1253,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                                 // dropped.
                                 task.Wait();
                                 string result = task.Result;
+                                response.Close();
                                 return new WinInetHttpResponse(result);
                             }
                         }
@@ -1348,9 +1352,9 @@ namespace com.sap.nw.nwbc.model.api.runtime
 
                 List<CookieData> cookies = new List<CookieData>();
                 bool handleHTML = true;
-                // The loop repeats as long as each reply is HTML carrying an sap-ssolist cookie.
-                // No retry limit is set, so a server that keeps answering this way keeps the loop
-                // running.
+                int requestCount = 0;
+                // The loop repeats as long as each reply is HTML carrying an sap-ssolist cookie,
+                // up to _maxRedirectCount requests in total; the last reply is then returned.
                 while (handleHTML)
                 {
                     var request = CreateWinInetHttpRequest(uri, connection, requestMethod, postBody);
@@ -1359,7 +1363,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                     response = request.Send(timeout, syncCookiesBeforeSend, addResponseCookiesToStore, !mandatory, allowProtocolSwitch, cancellationToken, ignoreCertificateIssues);
                     CommMessageRecorder.Instance.OnHttpResponseReceived(response, request);
                     handleHTML = false;
-                    if (response.StatusCode == HttpStatusCode.OK)
+                    if (response.StatusCode == HttpStatusCode.OK && ++requestCount < _maxRedirectCount)
                     {
                         string responseContentType = response.GetHeader("content-type");
                         if (responseContentType?.Contains("text/html") == true)
@@ -1587,9 +1591,9 @@ namespace com.sap.nw.nwbc.model.api.runtime
                         var lastModified = _inetResponse.GetHeader("Last-Modified");
                         if (lastModified.IsSet())
                         {
-                            // The Last-Modified header is parsed with the current culture's date
-                            // rules.
-                            return Convert.ToDateTime(lastModified);
+                            // The Last-Modified header is parsed with the invariant culture's
+                            // date rules, as HTTP dates are English.
+                            return Convert.ToDateTime(lastModified, System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                     return null;
@@ -1628,9 +1632,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
                         if (responseStream != null)
                         {
                             Log.Verbose(@"Reading response from stream.");
-                            // Disposing the reader also disposes the content stream, so later
-                            // GetContentStream calls return a disposed stream.
-                            using (StreamReader reader = new StreamReader(responseStream))
+                            // The reader leaves the content stream open for later GetContentStream calls.
+                            using (StreamReader reader = new StreamReader(responseStream, Encoding.UTF8, true, 1024, true))
                             {
                                 try
                                 {
@@ -1653,13 +1656,13 @@ namespace com.sap.nw.nwbc.model.api.runtime
             }
 
             /// <summary>
-            /// Passing takeOwnership true stops Dispose from closing the stream. Each call resets
-            /// that choice, so the last call decides. Position is reset to 0 on every call, so each
+            /// Passing takeOwnership true stops Dispose from closing the stream; a later call
+            /// without the flag keeps that choice. Position is reset to 0 on every call, so each
             /// caller reads from the start.
             /// </summary>
             public MemoryStream GetContentStream(bool takeOwnership = false)
             {
-                _disposeContentStream = !takeOwnership;
+                _disposeContentStream = _disposeContentStream && !takeOwnership;
                 // WinInet bodies are copied into memory on first access, and gzip-encoded ones are
                 // decompressed while copying. A failed copy leaves a partial or empty stream that
                 // is still returned.
