@@ -273,7 +273,7 @@ namespace com.sap.nw.nwbc.util
             => Log.Verbose("HTTP ", request.Method, " ", request.Uri, request.PostBody == null ? "" : " with body");
 
         public void OnHttpResponseReceived(HttpWebResponse response, HttpWebRequest request)
-            => Log.Verbose("HTTP ", request.RequestUri, " -> ", response == null ? "no response" : ((int)response.StatusCode).ToString());
+            => Log.Verbose("HTTP ", request?.RequestUri, " -> ", response == null ? "no response" : ((int)response.StatusCode).ToString());
 
         public void OnHttpResponseReceived(WinInetHttpResponse response, WinInetHttpRequest request)
             => Log.Verbose("HTTP ", request.Uri, " -> ", response == null ? "no response" : ((int)response.StatusCode) + " " + response.AbortReason);
