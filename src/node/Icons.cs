@@ -10,29 +10,27 @@ namespace com.sap.nw.nwbc.model.node
         {
             get
             {
-                Icons _this = this;
-
                 // Priority order: locally defined, then server defined, then favicon tag, then
                 // default. The first valid entry wins, and null is returned if none is valid.
-                if (_this.ContainsKey(NodeIconType.LocallyDefined) &&
-                    _this[NodeIconType.LocallyDefined].IsValid)
+                if (ContainsKey(NodeIconType.LocallyDefined) &&
+                    this[NodeIconType.LocallyDefined].IsValid)
                 {
-                    return _this[NodeIconType.LocallyDefined];
+                    return this[NodeIconType.LocallyDefined];
                 }
-                else if (_this.ContainsKey(NodeIconType.ServerDefined) &&
-                    _this[NodeIconType.ServerDefined].IsValid)
+                else if (ContainsKey(NodeIconType.ServerDefined) &&
+                    this[NodeIconType.ServerDefined].IsValid)
                 {
-                    return _this[NodeIconType.ServerDefined];
+                    return this[NodeIconType.ServerDefined];
                 }
-                else if (_this.ContainsKey(NodeIconType.FavIconTag) &&
-                    _this[NodeIconType.FavIconTag].IsValid)
+                else if (ContainsKey(NodeIconType.FavIconTag) &&
+                    this[NodeIconType.FavIconTag].IsValid)
                 {
-                    return _this[NodeIconType.FavIconTag];
+                    return this[NodeIconType.FavIconTag];
                 }
-                else if (_this.ContainsKey(NodeIconType.Default) &&
-                    _this[NodeIconType.Default].IsValid)
+                else if (ContainsKey(NodeIconType.Default) &&
+                    this[NodeIconType.Default].IsValid)
                 {
-                    return _this[NodeIconType.Default];
+                    return this[NodeIconType.Default];
                 }
 
                 return null;
@@ -64,21 +62,17 @@ namespace com.sap.nw.nwbc.model.node
         }
         public virtual NodeIconUri GetIconUriByType(NodeIconType type)
         {
-            Icons _this = this;
-
-            if (!_this.ContainsKey(type))
+            if (!ContainsKey(type))
                 return null;
 
-            return _this[type];
+            return this[type];
         }
 
         public virtual NodeIconUri GetIconUriByUri(string uri)
         {
-            Icons _this = this;
-
             // Matches the Uri's ToString text exactly; a stored entry with a null Uri never
             // matches.
-            return _this.Where(nodeIconUri => nodeIconUri.Value.Uri != null && nodeIconUri.Value.Uri.ToString().Equals(uri)).Select(nodeIconUri => nodeIconUri.Value).FirstOrDefault();
+            return this.Where(nodeIconUri => nodeIconUri.Value.Uri != null && nodeIconUri.Value.Uri.ToString().Equals(uri)).Select(nodeIconUri => nodeIconUri.Value).FirstOrDefault();
         }
 
         public virtual void InvalidateIconUri(string absoluteUri)
@@ -91,15 +85,14 @@ namespace com.sap.nw.nwbc.model.node
 
         public bool ContainsIconUrisThisUrl(NodeIconType type, string url)
         {
-            Icons _this = this;
             if (url.IsSet())
             {
-                if (_this.Count > 0 && _this.ContainsKey(type))
+                if (Count > 0 && ContainsKey(type))
                 {
                     // Updates the Uri of an existing entry in place and reports true even if it
                     // already matched; a missing type or unset url gives false and adds nothing.
-                    if (!url.Equals(_this[type].Uri?.ToString()))
-                        _this[type].Uri = new Uri(url, UriKind.RelativeOrAbsolute);
+                    if (!url.Equals(this[type].Uri?.ToString()))
+                        this[type].Uri = new Uri(url, UriKind.RelativeOrAbsolute);
 
                     return true;
                 }
@@ -110,13 +103,11 @@ namespace com.sap.nw.nwbc.model.node
 
         public void AddOrReplaceIconUri(NodeIconUri value)
         {
-            Icons _this = this;
-
             // Remove before Add, because Dictionary.Add throws on a duplicate key.
-            if (_this.ContainsKey(value.Type))
-                _this.Remove(value.Type);
+            if (ContainsKey(value.Type))
+                Remove(value.Type);
 
-            _this.Add(value.Type, value);
+            Add(value.Type, value);
         }
     }
 }
