@@ -7,20 +7,20 @@ namespace com.sap.nw.nwbc.model.node
         /// </summary>
         public static Icons ToResIcons(this Icons icons)
         {
-            Icons icon = new Icons();
+            Icons resIcons = new Icons();
             // Entries without a Uri are dropped. The copies are rebuilt from the string and
             // revalidated, so the previous validity flag is not kept.
             foreach (NodeIconType type in icons.Keys)
             {
-                NodeIconUri v = icons[type];
-                if (v.Uri != null)
+                NodeIconUri iconUri = icons[type];
+                if (iconUri.Uri != null)
                 {
-                    string u = v.Uri.ToString();
-                    NodeIconUri resIcon = new NodeIconUri(u, v.Type);
-                    icon[type] = resIcon;
+                    string path = iconUri.Uri.ToString();
+                    NodeIconUri resIcon = new NodeIconUri(path, iconUri.Type);
+                    resIcons[type] = resIcon;
                 }
             }
-            return icon;
+            return resIcons;
 
         }
     }
