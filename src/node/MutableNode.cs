@@ -31,8 +31,7 @@ namespace com.sap.nw.nwbc.model.node
         {
             if (!id.IsSet())
             {
-                string result = MUTABLE_ID_PREFIX + __nextFreeNumber++;
-                return result;
+                return MUTABLE_ID_PREFIX + __nextFreeNumber++;
             }
             else
             {
