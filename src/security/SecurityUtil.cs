@@ -662,26 +662,26 @@ namespace com.sap.nw.nwbc.model.security
                     string remaining = url.Substring(p + "://".Length);
                     if (IsHostProtocol(prot) || prot == "*")
                     {
-                        int pos = remaining.IndexOf('/');
+                        int pathStart = remaining.IndexOf('/');
                         string domain;
                         string path;
-                        if (pos <= 0)
+                        if (pathStart <= 0)
                         {
                             domain = remaining;
                             path = "/";
                         }
                         else
                         {
-                            domain = remaining.Substring(0, pos);
-                            path = remaining.Substring(pos);
+                            domain = remaining.Substring(0, pathStart);
+                            path = remaining.Substring(pathStart);
                         }
-                        int pos2 = domain.IndexOf(':');
+                        int portSeparator = domain.IndexOf(':');
                         string host;
                         string port;
-                        if (pos2 >= 0)
+                        if (portSeparator >= 0)
                         {
-                            host = domain.Substring(0, pos2);
-                            port = domain.Substring(pos2 + 1);
+                            host = domain.Substring(0, portSeparator);
+                            port = domain.Substring(portSeparator + 1);
                             if (port.Length == 0)
                             {
                                 throw new UrlParseException(IsUrlOkResult.UrlInvalid, "Invalid URL. Port separator without port: " + url);
@@ -706,10 +706,10 @@ namespace com.sap.nw.nwbc.model.security
                                 break;
                             }
                         }
-                        int pos3 = path.IndexOf('?');
-                        if (pos3 >= 0)
+                        int queryStart = path.IndexOf('?');
+                        if (queryStart >= 0)
                         {
-                            path = path.Substring(0, pos3);
+                            path = path.Substring(0, queryStart);
                         }
                         if (path.EndsWith("/"))
                         {
