@@ -861,8 +861,8 @@ namespace com.sap.nw.nwbc.model.security
                     // wildcard path
                     string wlFuzzyPath = whitelistedPath.Substring(0, whitelistedPath.Length - 1);
                     bool wlPathEndsWithSlash = wlFuzzyPath.EndsWith("/");
-                    bool candidatePathLengthIsLonger = candidatePath.Length == whitelistedPath.Length - 1;
-                    if (wlPathEndsWithSlash && candidatePathLengthIsLonger && !wlFuzzyPath.StartsWith(candidatePath))
+                    bool candidatePathHasPrefixLength = candidatePath.Length == whitelistedPath.Length - 1;
+                    if (wlPathEndsWithSlash && candidatePathHasPrefixLength && !wlFuzzyPath.StartsWith(candidatePath))
                     {
                         return UrlComparison.FuzzyPathMismatch;
                     }
