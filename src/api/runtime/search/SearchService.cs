@@ -10,7 +10,7 @@ namespace com.sap.nw.nwbc.model.api.runtime.search
     public abstract class SearchService : MarshalByRefObject
     {
         /// <summary>
-        /// This field is never assigned in the shown code, so it always stays null.
+        /// This field is never assigned, so it always stays null.
         /// </summary>
         private readonly SearchProvider _searchProvider;
 

@@ -233,22 +233,22 @@ namespace com.sap.nw.nwbc.model.api.runtime.search
             // are added to this set, knowing that this set can hold
             // a maximum number of _maximumEntries. If more entries are
             // added, remove the least likely entry and remove it from this set
-            int complexity = InternalCount;
+            int entryCount = InternalCount;
             // When the limit is exceeded, only one entry is removed per Add, taken from the end of
-            // the longest list, even though the variable is named as the shortest.
-            if (complexity > _maxEntries)
+            // the longest list.
+            if (entryCount > _maxEntries)
             {
-                // find the most shortest queue
-                LinkedList<Match> shortestList = new LinkedList<Match>();
+                // find the longest queue
+                LinkedList<Match> longestList = new LinkedList<Match>();
                 foreach (KeyValuePair<int, LinkedList<Match>> sortedList in _sortedLists)
                 {
-                    if (sortedList.Value.Count > shortestList.Count)
+                    if (sortedList.Value.Count > longestList.Count)
                     {
-                        shortestList = sortedList.Value;
+                        longestList = sortedList.Value;
                     }
                 }
 
-                shortestList.RemoveLast();
+                longestList.RemoveLast();
             }
         }
     }
