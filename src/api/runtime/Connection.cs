@@ -264,7 +264,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             // {timeout}  Q1 [R]"; an online one gives "on Q1 [R]". Offline with null details
             // relies on IsSet handling null.
             String statusPart = Status.State == ConnectionState.Inactive ? "dis " :
-                                    (Status.State == ConnectionState.Offline ? (string)("off " + (Status.Details.IsSet() ? "{" + Status.Details + "}" : "") + " ") : (string)"on ");
+                                    (Status.State == ConnectionState.Offline ? "off " + (Status.Details.IsSet() ? "{" + Status.Details + "}" : "") + " " : "on ");
             return statusPart + Name + " [" + this.Runtime.Name + "]";
         }
 

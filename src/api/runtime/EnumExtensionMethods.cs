@@ -15,7 +15,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
         /// </summary>
         public static EpcmNavMode Parse(this EpcmNavMode dummy, Object epcmMode)
         {
-            Int32 framework = 99;
+            Int32 framework = (Int32)EpcmNavMode.NotSpecified;
             if (epcmMode is String)
             {
                 if (Int32.TryParse((String)epcmMode, out Int32 parsed))

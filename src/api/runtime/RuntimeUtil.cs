@@ -567,7 +567,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 }
 
                 footprint.SetResult("<null>");
-                return (Connection) null;
+                return null;
             }
         }
 

@@ -163,7 +163,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
 
                 bool redirect, resendWithProxyAuth, repeatWithCertificate;
                 int redirectCount = 0;
-                var uri = (Uri)null;
+                Uri uri = null;
 
 
                 // Each pass repeats the request for a redirect, a proxy-auth resend or a
@@ -953,7 +953,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             }
             catch (Exception)
             {
-                Log.Debug(("Not possible to create file info for file path: " + filePath));
+                Log.Debug("Not possible to create file info for file path: " + filePath);
             }
             return false;
         }
