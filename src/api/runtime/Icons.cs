@@ -179,12 +179,12 @@ namespace com.sap.nw.nwbc.model.api.runtime
             var resIcons = new Icons();
             foreach (NodeIconType type in icons.Keys)
             {
-                NodeIconUri ului = icons[type];
-                if (ului.Uri != null)
+                NodeIconUri iconUri = icons[type];
+                if (iconUri.Uri != null)
                 {
-                    string path = ului.Uri.ToString();
-                    ului = new NodeIconUri(path, ului.Type);
-                    resIcons[type] = ului;
+                    string path = iconUri.Uri.ToString();
+                    iconUri = new NodeIconUri(path, iconUri.Type);
+                    resIcons[type] = iconUri;
                 }
             }
             return resIcons;

@@ -381,17 +381,17 @@ namespace com.sap.nw.nwbc.model.api.runtime
             {
                 // Both constructors expect absolute URLs; relative ones fail here and fall back to
                 // a case-insensitive comparison of the whole string.
-                Uri querinUri = new Uri(url);
+                Uri queriedUri = new Uri(url);
                 Uri menuitemUri = new Uri(Url);
 
                 // check if the URIs are the same - namely the path part
-                if (!querinUri.LocalPath.Equals(menuitemUri.LocalPath))
+                if (!queriedUri.LocalPath.Equals(menuitemUri.LocalPath))
                 {
                     return false;
                 }
 
                 // but only if the query strings are the same
-                var queryParams = GetQueryParameters(querinUri);
+                var queryParams = GetQueryParameters(queriedUri);
                 foreach (KeyValuePair<String, String> queryParam in GetQueryParameters(menuitemUri))
                 {
 

@@ -693,13 +693,13 @@ namespace com.sap.nw.nwbc.model.api.runtime
         public static async Task<KeyValuePair<bool, NavigationContext>> ResolvePortalSapGuiTarget(Node targetNode,
             Connection connection, IRuntimeEvents runtimeEvents, bool doNavigate = true)
         {
-            string urlTemp = targetNode.Url;
+            string targetUrl = targetNode.Url;
 
             bool isSapGuiTarget = false;
             NavigationContext context = null;
             string data = null;
 
-            using (WebUtil.ResponseData responseData = await WebUtil.SendHttpRequestAsync(urlTemp, connection, "GET"))
+            using (WebUtil.ResponseData responseData = await WebUtil.SendHttpRequestAsync(targetUrl, connection, "GET"))
             {
                 data = responseData.ContentString;
                 // Any successful non-empty response is taken as shortcut content.
@@ -724,7 +724,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                     PutToHistory = true,
                     Enabled = false,
                     Tag = session,
-                    StartUrl = urlTemp
+                    StartUrl = targetUrl
                 };
                 if (doNavigate)
                 {

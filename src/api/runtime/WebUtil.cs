@@ -1771,8 +1771,8 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 Log.Verbose("Not possible to ping folowing Url: " + url, e);
 
                 // Failed pings still record the time spent until the failure.
-                int responseTime2 = Environment.TickCount - startTick;
-                pr = new WebUtil.PingResult { Server = appServer, Url = url, ResponseTime = responseTime2, Ok = false, Prio = prio };
+                int responseTime = Environment.TickCount - startTick;
+                pr = new WebUtil.PingResult { Server = appServer, Url = url, ResponseTime = responseTime, Ok = false, Prio = prio };
             }
 
             return pr;
