@@ -24,8 +24,7 @@ namespace com.sap.nw.nwbc.model.api.runtime.search
 	    public static async System.Threading.Tasks.Task<DynamicOpenSearchProvider> Create(string url, Connection connection)
 	    {
 	        var template = await OpenSearchProvider.CreateTemplate(url, connection);
-	        var result = new DynamicOpenSearchProvider(connection, url, template);
-	        return result;
+	        return new DynamicOpenSearchProvider(connection, url, template);
 	    }
 	}
 

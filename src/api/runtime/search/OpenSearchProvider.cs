@@ -51,8 +51,7 @@ public class OpenSearchProvider : SearchProvider
 	internal async static Task<OpenSearchProvider> Create(string url, Connection connection)
 	{
 		var template = await CreateTemplate(url, connection);
-		var result = new OpenSearchProvider(connection, url, template);
-		return result;
+		return new OpenSearchProvider(connection, url, template);
 	}
 
 	internal OpenSearchProvider(Connection connection, string descriptionUrl, Template template)

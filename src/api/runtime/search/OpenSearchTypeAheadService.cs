@@ -170,8 +170,7 @@ namespace com.sap.nw.nwbc.model.api.runtime.search
                 XmlAttribute srcAttribute = iconNode.Attributes["source"];
                 if (srcAttribute != null)
                 {
-                    String imageUrl = srcAttribute.InnerText;
-                    searchItem.ImageUrl = imageUrl;
+                    searchItem.ImageUrl = srcAttribute.InnerText;
                 }
             }
             return searchItem;
@@ -199,9 +198,7 @@ namespace com.sap.nw.nwbc.model.api.runtime.search
             {
                 suggestUrl = suggestUrl.Replace("{count?}", "100"); // adjust as needed, but to many of them may slowdown the search perofrmance
             }
-            XmlDocument suggestSearchXml = await ((OpenSearchProvider)searchProvider).DoWebRequestXml(suggestUrl, ct);
-
-            return suggestSearchXml;
+            return await ((OpenSearchProvider)searchProvider).DoWebRequestXml(suggestUrl, ct);
         }
 
         /// <see cref="Object.ToString"/>

@@ -168,8 +168,7 @@ namespace com.sap.nw.nwbc.model.api.runtime.systeminfo
         {
             try
             {
-                String url = connection.Url;
-                Uri uri = new Uri(url);
+                Uri uri = new Uri(connection.Url);
                 return uri.Scheme + "://" + uri.Authority;
             }
             catch (Exception)
