@@ -50,8 +50,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 if (uri != null)
                 {
                     NameValueCollection query = ConvertUtils.ParseQueryString(uri.Query, false);
-                    string value = query.Get(paramName);
-                    return value;
+                    return query.Get(paramName);
                 }
             }
             catch (Exception e)
@@ -90,9 +89,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
         {
             if (flpVersionString.IsSet())
             {
-                var flpVersion = new FlpVersion(flpVersionString);
-
-                return flpVersion;
+                return new FlpVersion(flpVersionString);
             }
 
             return null;
@@ -264,8 +261,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             // The value runs to the next "&" or the end of the URL; a "#" fragment is not cut off.
             string encodedNwbcContext = endIndex >= 0 ? url.Substring(startIndex, endIndex- startIndex) : url.Substring(startIndex);
             
-            string decodedNwbcContext = ConvertUtils.UrlDecode(encodedNwbcContext);
-            return decodedNwbcContext;
+            return ConvertUtils.UrlDecode(encodedNwbcContext);
         }
 
         /// <summary>Returns <c>true</c> if the minimal SAPGUI version which is required is installed.</summary>

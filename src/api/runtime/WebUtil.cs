@@ -664,9 +664,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
         {
             try
             {
-                WebRequest request = WebRequest.Create(url);
-
-                return request;
+                return WebRequest.Create(url);
             }
             catch (Exception e)
             {
@@ -937,8 +935,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             Uri filePathAsUri;
             // Loopback file URIs, such as local paths, are excluded, so only non-local file URIs
             // pass.
-            bool result = Uri.TryCreate(landscapeFilePath, UriKind.Absolute, out filePathAsUri) && filePathAsUri.Scheme == Uri.UriSchemeFile && !filePathAsUri.IsLoopback;
-            return result;
+            return Uri.TryCreate(landscapeFilePath, UriKind.Absolute, out filePathAsUri) && filePathAsUri.Scheme == Uri.UriSchemeFile && !filePathAsUri.IsLoopback;
 
         }
 
@@ -1055,8 +1052,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
         public static string GetAcceptLanguage()
         {
             Registry registry = new Registry(Microsoft.Win32.Registry.CurrentUser, true);
-            string acceptLanguage = registry.GetString(@"Software\Microsoft\Internet Explorer\International", "AcceptLanguage");
-            return acceptLanguage;
+            return registry.GetString(@"Software\Microsoft\Internet Explorer\International", "AcceptLanguage");
         }
 
         /// <summary>
@@ -1447,8 +1443,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             int Pos = host.IndexOf(".");
             if (Pos > 0)
             {
-                string dom = host.Substring(Pos);
-                return dom;
+                return host.Substring(Pos);
             }
             else
                 return "";
