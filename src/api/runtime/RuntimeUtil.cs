@@ -50,8 +50,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 if (uri != null)
                 {
                     NameValueCollection query = ConvertUtils.ParseQueryString(uri.Query, false);
-                    string value = query.Get(paramName);
-                    return value;
+                    return query.Get(paramName);
                 }
             }
             catch (Exception e)
@@ -90,9 +89,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
         {
             if (flpVersionString.IsSet())
             {
-                var flpVersion = new FlpVersion(flpVersionString);
-
-                return flpVersion;
+                return new FlpVersion(flpVersionString);
             }
 
             return null;
@@ -264,8 +261,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
             // The value runs to the next "&" or the end of the URL; a "#" fragment is not cut off.
             string encodedNwbcContext = endIndex >= 0 ? url.Substring(startIndex, endIndex- startIndex) : url.Substring(startIndex);
             
-            string decodedNwbcContext = ConvertUtils.UrlDecode(encodedNwbcContext);
-            return decodedNwbcContext;
+            return ConvertUtils.UrlDecode(encodedNwbcContext);
         }
 
         /// <summary>Returns <c>true</c> if the minimal SAPGUI version which is required is installed.</summary>
@@ -567,7 +563,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                 }
 
                 footprint.SetResult("<null>");
-                return (Connection) null;
+                return null;
             }
         }
 
@@ -693,13 +689,13 @@ namespace com.sap.nw.nwbc.model.api.runtime
         public static async Task<KeyValuePair<bool, NavigationContext>> ResolvePortalSapGuiTarget(Node targetNode,
             Connection connection, IRuntimeEvents runtimeEvents, bool doNavigate = true)
         {
-            string urlTemp = targetNode.Url;
+            string targetUrl = targetNode.Url;
 
             bool isSapGuiTarget = false;
             NavigationContext context = null;
             string data = null;
 
-            using (WebUtil.ResponseData responseData = await WebUtil.SendHttpRequestAsync(urlTemp, connection, "GET"))
+            using (WebUtil.ResponseData responseData = await WebUtil.SendHttpRequestAsync(targetUrl, connection, "GET"))
             {
                 data = responseData.ContentString;
                 // Any successful non-empty response is taken as shortcut content.
@@ -724,7 +720,7 @@ namespace com.sap.nw.nwbc.model.api.runtime
                     PutToHistory = true,
                     Enabled = false,
                     Tag = session,
-                    StartUrl = urlTemp
+                    StartUrl = targetUrl
                 };
                 if (doNavigate)
                 {
