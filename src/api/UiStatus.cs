@@ -11,7 +11,7 @@ namespace com.sap.nw.nwbc.model.api
     public sealed class UiStatus : IDisposable
     {
         private static int __nextFreeId = 0;
-        private static IUiStatusHandler __uiStatusHandlerHandler = null;
+        private static IUiStatusHandler __uiStatusHandler = null;
 
         /// <summary>
         /// The pre-increment makes ids start at 1.
@@ -24,9 +24,9 @@ namespace com.sap.nw.nwbc.model.api
 
         private string _translatedMessage;
 
-        public static void SetHandler(IUiStatusHandler uiStatusHandlerHandler)
+        public static void SetHandler(IUiStatusHandler uiStatusHandler)
         {
-            __uiStatusHandlerHandler = uiStatusHandlerHandler;
+            __uiStatusHandler = uiStatusHandler;
         }
 
         public UiStatus(CanvasWindowId windowId, string translatedMessage)
@@ -46,9 +46,9 @@ namespace com.sap.nw.nwbc.model.api
             _windowId = windowId;
             _translatedMessage = translatedMessage;
 
-            if (__uiStatusHandlerHandler != null)
+            if (__uiStatusHandler != null)
             {
-                __uiStatusHandlerHandler.Started(this);
+                __uiStatusHandler.Started(this);
             }
         }
 
@@ -95,9 +95,9 @@ namespace com.sap.nw.nwbc.model.api
         public void Finished()
         {
             _finished = DateTime.Now;
-            if (__uiStatusHandlerHandler != null)
+            if (__uiStatusHandler != null)
             {
-                __uiStatusHandlerHandler.Finished(this);
+                __uiStatusHandler.Finished(this);
             }
         }
     }
