@@ -169,9 +169,9 @@ namespace com.sap.nw.nwbc.model.api.windowexternal
 				// Convert.ToInt32 rounds fractional script numbers and throws on non-numeric or
 				// out-of-range values. The catch logs these, so the page gets no error and no
 				// resize is raised.
-				int width2 = Convert.ToInt32(width);
-				int height2 = Convert.ToInt32(height);
-				this.PopupResize?.Invoke(null, new browser.PopupResizeEventArgs(width2, height2));
+				int theWidth = Convert.ToInt32(width);
+				int theHeight = Convert.ToInt32(height);
+				this.PopupResize?.Invoke(null, new browser.PopupResizeEventArgs(theWidth, theHeight));
 			}
 			catch (Exception e)
 			{
