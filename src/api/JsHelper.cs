@@ -40,7 +40,7 @@ namespace com.sap.nw.nwbc.model.api
                         var skipNewApproach = false;
                         try
                         {
-                            object invokeResult = type.InvokeMember("[DispID=-4]",
+                            type.InvokeMember("[DispID=-4]",
                                 BindingFlags.InvokeMethod, null, postBodyObj, new object[] { });
                             Log.Debug(
                                 "GetJSPostBodyForDoNavigate: IE version seems to be <= IE8 => use old implementation to parse post body");
@@ -226,8 +226,7 @@ namespace com.sap.nw.nwbc.model.api
                     result += "&RelativeNavBase=";
                 }
             }
-            var post = new Postbody(result);
-            return post;
+            return new Postbody(result);
         }
 
         /// <summary>
@@ -376,12 +375,11 @@ namespace com.sap.nw.nwbc.model.api
             if (scriptHandler == null)
             {
                 // The three values are serialized as a JSON object.
-                string jsonException = new JavaScriptSerializer().Serialize(new Dictionary<string, string>
+                return new JavaScriptSerializer().Serialize(new Dictionary<string, string>
                 {
                     { "message", exception.Message }, { "name", exception.GetType().ToString() },
                     { "description", exception.ToString() }
                 });
-                return jsonException;
             }
             // A handler that gives no window, e.g. before the page has loaded, yields null.
             object window = scriptHandler.Invoke();
