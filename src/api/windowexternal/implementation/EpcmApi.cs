@@ -160,8 +160,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
 
         public virtual String getNwbcFeatureBits()
         {
-            var lbits = new FeatureBits();
-            return lbits.ToString();
+            return new FeatureBits().ToString();
         }
 
 
@@ -431,8 +430,6 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
         {
             using (new Footprint(null, "receiveOpenerEvent", nameSpace, "::", name, "(", parameters is string ? (parameters as string).Substring(0, Math.Min((parameters as string).Length, 20)) : null, ",", sourceId, ")"))
             {
-                string parStr = parameters as string;
-
                 Log.Verbose("Notify LSAPI subscribers of opener event");
                 // Subscribers known to the session runtime are notified first, and then script
                 // subscribers on this page through InternalRaiseEvent.
@@ -777,8 +774,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
                 Postbody reqMethod = JsHelper.GetJsPostBodyForDoNavigate(
                     postBodyObj, conn.Type == ConnectionType.PORTAL_SUITE, this._scriptExecutor);
 
-                bool SidePanel = this is SidepanelEpcmApi;
-                if (SidePanel)
+                if (this is SidepanelEpcmApi)
                 {
                     // In the side panel an in-place or unspecified mode is redirected to the side
                     // panel's own in-place mode.
