@@ -402,14 +402,14 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
                         // alter the object another subscriber receives.
                         IEpcmEvent epcmEventObj = new EpcmEvent(nameSpace, name, parameters);
 
-                        object[] paramStrLst = { epcmEventObj };
+                        object[] callbackArgs = { epcmEventObj };
                         
                         var args = eventDef.Params;
                         var scriptObject = args[0];
                         string parentScope = args[1] == null ? "" : args[1].ToString();
                         // Each call overwrites pReturnResult, so with several subscribers the
                         // caller only sees the result of the last one.
-                        pReturnResult = _scriptExecutor.Invoke(scriptObject, parentScope, paramStrLst);
+                        pReturnResult = _scriptExecutor.Invoke(scriptObject, parentScope, callbackArgs);
                     }
                 }
                 if (dispatchToOuterEventTargets)
@@ -715,7 +715,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
 
         public virtual Boolean doNavigate(
             string target, 
-            object mode0 = null, 
+            object modeObj = null, 
             object winFeatures = null, 
             object winName = null, 
             object history = null, 
@@ -741,7 +741,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
 
                 CheckNavigationAllowed();
 
-                EpcmNavMode mode = EnumExtensionMethods.Parse(EpcmNavMode.SHOW_INPLACE, mode0);
+                EpcmNavMode mode = EnumExtensionMethods.Parse(EpcmNavMode.SHOW_INPLACE, modeObj);
                 // Any mode other than in-place without window features is forced to external, so a
                 // popup mode never goes ahead without features.
                 if (mode != EpcmNavMode.SHOW_INPLACE && winFeatures == null)
