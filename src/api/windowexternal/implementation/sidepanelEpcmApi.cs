@@ -145,8 +145,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
 
         public override string ToString()
         {
-            string info = "SidepanelEpcmApi#" + _instanceNumber + "=>" + _mainEpcm;
-            return info;
+            return "SidepanelEpcmApi#" + _instanceNumber + "=>" + _mainEpcm;
         }
     }
 }
