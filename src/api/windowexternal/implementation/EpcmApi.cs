@@ -771,7 +771,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
                 }
 
                 Connection conn = WindowExternal.Session.Connection;
-                Postbody reqMethod = JsHelper.GetJsPostBodyForDoNavigate(
+                Postbody postBody = JsHelper.GetJsPostBodyForDoNavigate(
                     postBodyObj, conn.Type == ConnectionType.PORTAL_SUITE, this._scriptExecutor);
 
                 if (this is SidepanelEpcmApi)
@@ -788,7 +788,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
                     mode.ToLsapiNavMode(), 
                     context, 
                     history, 
-                    reqMethod, 
+                    postBody, 
                     null, 
                     WindowExternal.Session, 
                     targetTitle, 
