@@ -23,7 +23,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal
         com.sap.nw.nwbc.extension_api.datacontext.IDataContext DataContext { get; }
 
         /// <summary>
-        /// Going by its name, hands out the shell API a single time; the private getters below
+        /// Hands out the shell API a single time; the private getters below
         /// carry no DispId.
         /// </summary>
         [DispId(120)]
