@@ -160,8 +160,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
 
         public virtual String getNwbcFeatureBits()
         {
-            var lbits = new FeatureBits();
-            return lbits.ToString();
+            return new FeatureBits().ToString();
         }
 
 
@@ -403,14 +402,14 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
                         // alter the object another subscriber receives.
                         IEpcmEvent epcmEventObj = new EpcmEvent(nameSpace, name, parameters);
 
-                        object[] paramStrLst = { epcmEventObj };
+                        object[] callbackArgs = { epcmEventObj };
                         
                         var args = eventDef.Params;
                         var scriptObject = args[0];
                         string parentScope = args[1] == null ? "" : args[1].ToString();
                         // Each call overwrites pReturnResult, so with several subscribers the
                         // caller only sees the result of the last one.
-                        pReturnResult = _scriptExecutor.Invoke(scriptObject, parentScope, paramStrLst);
+                        pReturnResult = _scriptExecutor.Invoke(scriptObject, parentScope, callbackArgs);
                     }
                 }
                 if (dispatchToOuterEventTargets)
@@ -431,8 +430,6 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
         {
             using (new Footprint(null, "receiveOpenerEvent", nameSpace, "::", name, "(", parameters is string ? (parameters as string).Substring(0, Math.Min((parameters as string).Length, 20)) : null, ",", sourceId, ")"))
             {
-                string parStr = parameters as string;
-
                 Log.Verbose("Notify LSAPI subscribers of opener event");
                 // Subscribers known to the session runtime are notified first, and then script
                 // subscribers on this page through InternalRaiseEvent.
@@ -718,7 +715,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
 
         public virtual Boolean doNavigate(
             string target, 
-            object mode0 = null, 
+            object modeObj = null, 
             object winFeatures = null, 
             object winName = null, 
             object history = null, 
@@ -744,7 +741,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
 
                 CheckNavigationAllowed();
 
-                EpcmNavMode mode = EnumExtensionMethods.Parse(EpcmNavMode.SHOW_INPLACE, mode0);
+                EpcmNavMode mode = EnumExtensionMethods.Parse(EpcmNavMode.SHOW_INPLACE, modeObj);
                 // Any mode other than in-place without window features is forced to external, so a
                 // popup mode never goes ahead without features.
                 if (mode != EpcmNavMode.SHOW_INPLACE && winFeatures == null)
@@ -774,11 +771,10 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
                 }
 
                 Connection conn = WindowExternal.Session.Connection;
-                Postbody reqMethod = JsHelper.GetJsPostBodyForDoNavigate(
+                Postbody postBody = JsHelper.GetJsPostBodyForDoNavigate(
                     postBodyObj, conn.Type == ConnectionType.PORTAL_SUITE, this._scriptExecutor);
 
-                bool SidePanel = this is SidepanelEpcmApi;
-                if (SidePanel)
+                if (this is SidepanelEpcmApi)
                 {
                     // In the side panel an in-place or unspecified mode is redirected to the side
                     // panel's own in-place mode.
@@ -792,7 +788,7 @@ namespace com.sap.nw.nwbc.model.api.windowexternal.implementation
                     mode.ToLsapiNavMode(), 
                     context, 
                     history, 
-                    reqMethod, 
+                    postBody, 
                     null, 
                     WindowExternal.Session, 
                     targetTitle, 
