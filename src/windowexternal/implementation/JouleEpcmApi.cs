@@ -95,7 +95,7 @@ namespace com.sap.nw.nwbc.model.windowexternal.implementation
 
 
 
-        public override bool doNavigate(string target, object mode0 = null, object winFeatures = null, object winName = null, object history = null, object targetTitle = null, object context = null, object postBodyObj = null)
+        public override bool doNavigate(string target, object modeObj = null, object winFeatures = null, object winName = null, object history = null, object targetTitle = null, object context = null, object postBodyObj = null)
         {
             using (new Footprint())
             {
