@@ -740,18 +740,18 @@ namespace com.sap.nw.nwbc.model.runtime
 				if (formData.Length != 0)
 				{
 					request.ContentLength = formData.Length;
-					Stream charactorSet1Stream = request.GetRequestStream();
+					Stream requestStream = request.GetRequestStream();
 					try
 					{
-						charactorSet1Stream.Write(formData, 0, formData.Length);
+						requestStream.Write(formData, 0, formData.Length);
 					}
 					catch (Exception ex)
 					{
                         Log.Warn(ex, "WebUtil: EnhanceRequestWithPostData");
                         throw;
                     }
-					charactorSet1Stream.Flush();
-					charactorSet1Stream.Close();
+					requestStream.Flush();
+					requestStream.Close();
 				}
 			}
 		}
