@@ -41,14 +41,14 @@ namespace com.sap.nw.nwbc.model.runtime
             {
                 return null;
             }
-            var idx1 = url.IndexOf("sap-nwbc-context=");
-            if (idx1 < 0)
+            var startIndex = url.IndexOf("sap-nwbc-context=");
+            if (startIndex < 0)
             {
                 return null;
             }
-            idx1 += "sap-nwbc-context=".Length;
-            var idx2 = url.IndexOf("&", idx1);
-            var res = (idx2 >= 0) ? url.Substring(idx1, idx2 - idx1) : url.Substring(idx1);
+            startIndex += "sap-nwbc-context=".Length;
+            var endIndex = url.IndexOf("&", startIndex);
+            var res = (endIndex >= 0) ? url.Substring(startIndex, endIndex - startIndex) : url.Substring(startIndex);
             var decodedResult = ConvertUtils.UrlDecode(res);
             return decodedResult;
         }
@@ -61,7 +61,7 @@ namespace com.sap.nw.nwbc.model.runtime
         public static async Task<KeyValuePair<bool, NavigationContext>> ResolvePortalSapGuiTarget(Node targetNode, Connection connection, bool doNavigate = true, string tabId = null)
         {
             string urlTemp = targetNode.Url;
-            bool cudcb = false;
+            bool isSapGuiTarget = false;
             NavigationContext context = null;
             string contentString = null;
     
@@ -70,11 +70,11 @@ namespace com.sap.nw.nwbc.model.runtime
             using (var res = await WebUtil.SendHttpRequestAsync(urlTemp, connection, "GET", true, null, false, 120000, true, false, true, true))
             {
                 contentString = res.ContentString;
-                cudcb = res.IsSuccessful && contentString.IsSet();
+                isSapGuiTarget = res.IsSuccessful && contentString.IsSet();
             }
             
             // if content length == 0 something went wrong, we can not complete the shortcut here
-            if (cudcb)
+            if (isSapGuiTarget)
             {
                 // create target file name
                 string userTempDir = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "SAP\\NWBC\\Temp\\");
@@ -87,12 +87,12 @@ namespace com.sap.nw.nwbc.model.runtime
                 SystemUtil.SaveString(contentString, strTempShortCut, userTempDir);
 
                 // First we have to create a transient connection using the shortcut paramaters
-                var conection = RuntimeServices.UiCallbacks.GetSapGuiShortCutSession(strTempShortCut);
+                var sapGuiSession = RuntimeServices.UiCallbacks.GetSapGuiShortCutSession(strTempShortCut);
 
                 // This node is built only to carry the tab. Its display name is filled in later
                 // from the session, and its window id comes from the original node id.
                 Node fakeNode = new MutableNode(connection, targetNode.DisplayName, targetNode.Id, targetNode.Url, CanvasAppType.SapguiTransaction) { DetermineDisplayNameLater = true };
-                context = new NavigationContext(fakeNode) { NavigationMode = LsapiNavMode.NewTab, WindowAttributes = {WindowId = new WindowId(fakeNode.Id)}, PutToHistory = true, Enabled = false, Tag = conection, StartUrl = urlTemp, TabId = tabId };
+                context = new NavigationContext(fakeNode) { NavigationMode = LsapiNavMode.NewTab, WindowAttributes = {WindowId = new WindowId(fakeNode.Id)}, PutToHistory = true, Enabled = false, Tag = sapGuiSession, StartUrl = urlTemp, TabId = tabId };
 
                 if (doNavigate)
                 {
@@ -100,7 +100,7 @@ namespace com.sap.nw.nwbc.model.runtime
                 }
             
             }
-            return new KeyValuePair<bool, NavigationContext>(cudcb, context);
+            return new KeyValuePair<bool, NavigationContext>(isSapGuiTarget, context);
         }
 
         /// <summary>
