@@ -206,7 +206,7 @@ namespace com.sap.nw.nwbc.model.runtime
                         int bitNumber = byteIndex * 8 + i;
                         if (bitNumber < length && _featuretBits.Get(bitNumber))
                         {
-                            nBitArr += (int)(1 << (i - 4));
+                            nBitArr += 1 << (i - 4);
                         }
                     }
                     sb.Append(nBitArr >= 10 ? (char)('A' + nBitArr - 10) : (char)('0' + nBitArr));

@@ -121,7 +121,7 @@ namespace com.sap.nw.nwbc.model.runtime
                         inlines.Add(new Text(displayName.Substring(sliceStart, idx - sliceStart), false));
                         // Clamped because displayName and lowerName can differ in length after
                         // lowercasing, which would otherwise overrun the Substring.
-                        var takeNofChars = Math.Min((int)(displayName.Length - idx), subqueryWithoutStart.Length);
+                        var takeNofChars = Math.Min(displayName.Length - idx, subqueryWithoutStart.Length);
                         var highlighted = new Text(displayName.Substring(idx, takeNofChars), true);
                         inlines.Add(highlighted);
 

@@ -36,23 +36,23 @@ namespace com.sap.nw.nwbc.model.runtime
         public NavigationContext Clone(Node node)
         {
             var result = new NavigationContext(node);
-            result.CallingSessionId = (CallingSessionId);
-            result.DisableSidepanel = (DisableSidepanel);
-            result.Postbody = (Postbody);
-            result.ProtectedWork = (ProtectedWork);
-            result.PutToHistory = (PutToHistory);
-            result.SuspendCurrentSession = (SuspendCurrentSession);
-            result.TerminationAttrKey = (TerminationAttrKey);
-            result.WindowAttributes = (WindowAttributes);
+            result.CallingSessionId = CallingSessionId;
+            result.DisableSidepanel = DisableSidepanel;
+            result.Postbody = Postbody;
+            result.ProtectedWork = ProtectedWork;
+            result.PutToHistory = PutToHistory;
+            result.SuspendCurrentSession = SuspendCurrentSession;
+            result.TerminationAttrKey = TerminationAttrKey;
+            result.WindowAttributes = WindowAttributes;
             // Copies the raw field, not the NavigationMode property, so the clone resolves the
             // mode against its own node.
-            result._navigationMode = (_navigationMode);
-            result.IsResolved = (IsResolved);
-            result.Enabled = (Enabled);
-            result.Tag = (Tag);
-            result.AutoOpenJoule = (AutoOpenJoule);
-            result.StartUrl = (StartUrl);
-            result.FavoriteId = (FavoriteId);
+            result._navigationMode = _navigationMode;
+            result.IsResolved = IsResolved;
+            result.Enabled = Enabled;
+            result.Tag = Tag;
+            result.AutoOpenJoule = AutoOpenJoule;
+            result.StartUrl = StartUrl;
+            result.FavoriteId = FavoriteId;
             return result;
         }
 

@@ -175,7 +175,7 @@ namespace com.sap.nw.nwbc.model.runtime
                         url = urls[i];
                     }
 
-                    var description = (string) null;
+                    string description = null;
                     if (i < descriptions.Count)
                         description = descriptions[i];
 

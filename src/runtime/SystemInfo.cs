@@ -308,7 +308,7 @@ namespace com.sap.nw.nwbc.model.runtime
                         // catch below turns that into a null result with a warning.
                         if (fullHost.IsSet())
                         {
-                            value = new Uri((fullHost)).Host;
+                            value = new Uri(fullHost).Host;
                         }
                         break;
 
@@ -331,14 +331,14 @@ namespace com.sap.nw.nwbc.model.runtime
                             // Port.ToString() never returns null, so the "?? ''" fallback never
                             // applies. When the host carries no port, Uri reports the scheme's
                             // default, for example 443 for https.
-                            value = new Uri((fullHost)).Port.ToString() ?? "";
+                            value = new Uri(fullHost).Port.ToString() ?? "";
                         }
                         break;
 
                     case SystemInfoParamT.SIP_PROTOCOL:    // better use GHOST_VAR$SIP_PROTOCOL
                         if (fullHost.IsSet())
                         {
-                            value = new Uri((fullHost)).Scheme ?? "";
+                            value = new Uri(fullHost).Scheme ?? "";
                         }
                         break;
 
