@@ -87,9 +87,9 @@ namespace com.sap.nw.nwbc.model.runtime
         {
             int nibble = 0;
             if (v >= 'A' && v <= 'F')
-                nibble = (v - 65) + 10;
+                nibble = (v - 'A') + 10;
             else if (v >= '0' && v <= '9')
-                nibble = v - 48;
+                nibble = v - '0';
             else
                 throw new SupportBitsException("Symbol '" + v + "' is not correct");
 
