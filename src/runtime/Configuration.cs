@@ -182,9 +182,9 @@ namespace com.sap.nw.nwbc.model.runtime
             {
                 if (valuePair.Contains("="))
                 {
-                    var valuePairSeparators = valuePair.Split(new[] { '=' }, 2);
-                    string key = valuePairSeparators[0];
-                    string value = valuePairSeparators[1];
+                    var keyAndValue = valuePair.Split(new[] { '=' }, 2);
+                    string key = keyAndValue[0];
+                    string value = keyAndValue[1];
                     valuePairs[key] = value;
                 }
             }

@@ -30,26 +30,26 @@ namespace com.sap.nw.nwbc.model.runtime
         public static string[] SplitCamelCasedQueryToLowerCasedSubqueries(string query)
         {
             var subqueries = new List<string>();
-            var b = "";
+            var subquery = "";
             foreach (var ch in query)
             {
                 var isUpper = char.IsUpper(ch);
                 if (isUpper || char.IsWhiteSpace(ch))
                 {
-                    if (b.Length > 0)
+                    if (subquery.Length > 0)
                     {
-                        subqueries.Add(b);
+                        subqueries.Add(subquery);
                     }
-                    b = isUpper ? SUBQUERY_START : "";
+                    subquery = isUpper ? SUBQUERY_START : "";
                 }
-                b += char.ToLower(ch);
+                subquery += char.ToLower(ch);
                 // Trim drops the whitespace just appended, so a space only ends a part and is
                 // never kept in it.
-                b = b.Trim();
+                subquery = subquery.Trim();
             }
-            if (b.Length > 0)
+            if (subquery.Length > 0)
             {
-                subqueries.Add(b);
+                subqueries.Add(subquery);
             }
             return subqueries.ToArray();
         }
@@ -151,10 +151,10 @@ namespace com.sap.nw.nwbc.model.runtime
         internal static Match TryMatch(int sortPriority, int secondaryPriority, ObjectWithDisplayNameAndUrlAndClientType node, string[] subqueries)
         {
             // A null display name is matched as empty, which never contains a non-empty subquery.
-            var dn = node.DisplayName ?? "";
-            var lowerDisplayName = dn.ToLowerInvariant();
+            var displayName = node.DisplayName ?? "";
+            var lowerDisplayName = displayName.ToLowerInvariant();
             var inlines = new Match(node, lowerDisplayName, sortPriority, secondaryPriority);
-            var matchesSubqueries = GetMatches(dn, lowerDisplayName, subqueries, inlines);
+            var matchesSubqueries = GetMatches(displayName, lowerDisplayName, subqueries, inlines);
             if (!matchesSubqueries)
             {
                 return null;

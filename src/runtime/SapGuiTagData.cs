@@ -131,9 +131,9 @@ namespace com.sap.nw.nwbc.model.runtime
             // Both screens are non-empty here, so the null checks always take the Length branch.
             // Example: "100*" beats "10*" because 4 > 3, and "100" does not beat "100" since
             // lengths are equal.
-            int pl = ScreenNumber != null ? ScreenNumber.Length : 0;
-            int ol = other.ScreenNumber != null ? other.ScreenNumber.Length : 0;
-            return pl > ol;
+            int length = ScreenNumber != null ? ScreenNumber.Length : 0;
+            int otherLength = other.ScreenNumber != null ? other.ScreenNumber.Length : 0;
+            return length > otherLength;
         }
         #region Resolve Priority at Host (for DEBUG purposes only...)
 

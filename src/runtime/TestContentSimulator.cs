@@ -199,9 +199,9 @@ namespace com.sap.nw.nwbc.model.runtime
             var retString = "";
             lock (_dialogTexts)
             {
-                foreach (var keyValu in _dialogTexts)
+                foreach (var keyValue in _dialogTexts)
                 {
-                    retString += keyValu.ToString();
+                    retString += keyValue.ToString();
                 }
             }
 
