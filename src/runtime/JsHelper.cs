@@ -39,7 +39,7 @@ namespace com.sap.nw.nwbc.model.runtime
                         // This call is only a probe. If invoking DISPID -4 succeeds, the object is
                         // enumerable and the enumerator branch is used; if it throws, the indexed
                         // length/valueOf branch is used. The probe's result is thrown away and
-                        // requested again at line 78.
+                        // requested again in the enumerator branch.
                         postBodyObj.GetType().InvokeMember("[DispID=-4]", BindingFlags.InvokeMethod, null, postBodyObj, new object[] { });
                         Log.Debug("GetJSPostBodyForDoNavigate: IE version seems to be <= IE8 => use old implementation to parse post body");
                         isValueFromMozillaObject = true;
@@ -54,8 +54,8 @@ namespace com.sap.nw.nwbc.model.runtime
                         if (!isValueFromMozillaObject)
                         {
                             // Uses the script array's "length" property as the loop bound. The
-                            // cast at line 45 throws if the value is not boxed as an int, and the
-                            // outer catch at line 124 then leaves postBody null.
+                            // cast below throws if the value is not boxed as an int, and the
+                            // outer catch then leaves postBody null.
                             object arLength = postBodyObj.GetType().InvokeMember("length", BindingFlags.GetProperty, null, postBodyObj, new object[] { });
                             StringBuilder sb = new StringBuilder();
                             int iterationCount = (int)arLength;
