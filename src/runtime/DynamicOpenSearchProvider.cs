@@ -20,8 +20,7 @@ namespace com.sap.nw.nwbc.model.runtime {
         /// </summary>
         public static async Task<DynamicOpenSearchProvider> Create(string url, Connection connection) {
             var template = await GetTemplate(url, connection);
-            var dynamicSearchProvider = template != null ? new DynamicOpenSearchProvider(connection, url, template) : null;
-            return dynamicSearchProvider;
+            return template != null ? new DynamicOpenSearchProvider(connection, url, template) : null;
         }
     }
 }

@@ -139,8 +139,7 @@ namespace com.sap.nw.nwbc.model.runtime {
             if (url.Contains("{count?}")) {
                 url = url.Replace("{count?}", "100");
             }
-            var document = await ((OpenSearchProvider)searchProvider).DoWebRequestXml(url, ct);
-            return document;
+            return await ((OpenSearchProvider)searchProvider).DoWebRequestXml(url, ct);
         }
 
         public override string ToString() {

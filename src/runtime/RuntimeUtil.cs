@@ -49,8 +49,7 @@ namespace com.sap.nw.nwbc.model.runtime
             startIndex += "sap-nwbc-context=".Length;
             var endIndex = url.IndexOf("&", startIndex);
             var res = (endIndex >= 0) ? url.Substring(startIndex, endIndex - startIndex) : url.Substring(startIndex);
-            var decodedResult = ConvertUtils.UrlDecode(res);
-            return decodedResult;
+            return ConvertUtils.UrlDecode(res);
         }
         
         /// <summary>

@@ -156,8 +156,7 @@ namespace com.sap.nw.nwbc.model.runtime {
 
             // Over the cap, one entry is dropped from the largest bucket, not necessarily the
             // worst overall.
-            var cnt = InternalCount;
-            if (cnt <= this._maxEntries) { 
+            if (InternalCount <= this._maxEntries) { 
                 return;
             }
 
