@@ -33,7 +33,7 @@ namespace com.sap.nw.nwbc.model.runtime
                 // plain .NET objects fall through to the else branch.
                 if (!(postBodyObj is string) && postBodyObj.GetType().IsCOMObject && postBodyObj.GetType().IsMarshalByRef)
                 {
-                    bool isValueFromMozillaObject = false;
+                    bool isEnumerable = false;
                     try
                     {
                         // This call is only a probe. If invoking DISPID -4 succeeds, the object is
@@ -42,7 +42,7 @@ namespace com.sap.nw.nwbc.model.runtime
                         // requested again in the enumerator branch.
                         postBodyObj.GetType().InvokeMember("[DispID=-4]", BindingFlags.InvokeMethod, null, postBodyObj, new object[] { });
                         Log.Debug("GetJSPostBodyForDoNavigate: IE version seems to be <= IE8 => use old implementation to parse post body");
-                        isValueFromMozillaObject = true;
+                        isEnumerable = true;
                     }
                     catch (Exception)
                     {
@@ -51,7 +51,7 @@ namespace com.sap.nw.nwbc.model.runtime
 
                     try
                     {
-                        if (!isValueFromMozillaObject)
+                        if (!isEnumerable)
                         {
                             // Uses the script array's "length" property as the loop bound. The
                             // cast below throws if the value is not boxed as an int, and the
@@ -113,20 +113,20 @@ namespace com.sap.nw.nwbc.model.runtime
                                 // workaround to reset iterator position! (OPTIONAL)
                                 miReset.Invoke(enumerator, empty);
                                 StringBuilder sb = new StringBuilder();
-                                object hasMutableElement = miMoveNext.Invoke(enumerator, empty);
+                                object hasNext = miMoveNext.Invoke(enumerator, empty);
                                 // MoveNext returns a boxed bool, and the loop continues only while
                                 // that value compares equal to true. A null or false return ends
                                 // the loop.
-                                while (hasMutableElement != null && (true).CompareTo(hasMutableElement) == 0)
+                                while (hasNext != null && true.CompareTo(hasNext) == 0)
                                 {
-                                    object mutableElement = miGetCurrent.Invoke(enumerator, empty);
-                                    if (mutableElement != null)
+                                    object nameValuePair = miGetCurrent.Invoke(enumerator, empty);
+                                    if (nameValuePair != null)
                                     {
-                                        Type typeMutableElement = mutableElement.GetType();
+                                        Type nameValuePairType = nameValuePair.GetType();
                                         try
                                         {
-                                            object memberName = typeMutableElement.InvokeMember("name", BindingFlags.GetProperty, null, mutableElement, empty);
-                                            object memberValue = typeMutableElement.InvokeMember("value", BindingFlags.GetProperty, null, mutableElement, empty);
+                                            object memberName = nameValuePairType.InvokeMember("name", BindingFlags.GetProperty, null, nameValuePair, empty);
+                                            object memberValue = nameValuePairType.InvokeMember("value", BindingFlags.GetProperty, null, nameValuePair, empty);
                                             if (memberName != null)
                                             {
                                                 sb.Append(memberName).Append('=');
@@ -145,7 +145,7 @@ namespace com.sap.nw.nwbc.model.runtime
                                             Log.LogException(ex, "HttpRuntime -> EPCM -> doNavigate... parsing postBodyObj parameter");
                                         }
                                     }
-                                    hasMutableElement = miMoveNext.Invoke(enumerator, empty);
+                                    hasNext = miMoveNext.Invoke(enumerator, empty);
                                 }
                                 postBody = sb.ToString();
                             }
@@ -184,9 +184,9 @@ namespace com.sap.nw.nwbc.model.runtime
                         // is missing.
                         if (param is Dictionary<string, object>)
                         {
-                            var iter = param as Dictionary<string, object>;
-                            name = iter["name"];
-                            value = iter["value"];
+                            var pairDictionary = param as Dictionary<string, object>;
+                            name = pairDictionary["name"];
+                            value = pairDictionary["value"];
                         }
                         else if (executor != null)
                         {
