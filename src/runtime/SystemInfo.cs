@@ -455,9 +455,9 @@ namespace com.sap.nw.nwbc.model.runtime
                         throw new ArgumentOutOfRangeException("Unknown SysParamT: " + param.ToString());
                 }
             }
-            catch (Exception t)
+            catch (Exception ex)
             {
-                Log.Warn(t, "Not possible to provide value for parameter: " + param.ToString());
+                Log.Warn(ex, "Not possible to provide value for parameter: " + param.ToString());
             }
             #endregion
             return value;
