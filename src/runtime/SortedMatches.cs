@@ -38,7 +38,6 @@ namespace com.sap.nw.nwbc.model.runtime {
 
             foreach (var sortedListKey in sortedListKeys) {
                 if (this._sortedLists[sortedListKey].Count > 0) {
-                    var match = this._sortedLists[sortedListKey].First();
                     allItems.AddRange(this._sortedLists[sortedListKey]);
                 }
             }

@@ -152,7 +152,6 @@ namespace com.sap.nw.nwbc.model.runtime
 							Log.Error("DoHttpRequest: It was not possible to create request with given data");
 							return false;
 						}
-						bool logException = false;
 						// The certificates come from a static shared field, so one chosen by
 						// RepeatWithCertificate is also sent on every later request in the
 						// process.
