@@ -109,8 +109,8 @@ namespace com.sap.nw.nwbc.model.runtime
         /// <returns></returns>
         public static EpcmNavMode Parse(this EpcmNavMode dummy, Object epcmMode)
         {
-            // Starts at 99 for null, other types and text that is no number.
-            Int32 framework = 99;
+            // Starts at NotSpecified for null, other types and text that is no number.
+            Int32 framework = (Int32)EpcmNavMode.NotSpecified;
             if (epcmMode is String)
             {
                 if (Int32.TryParse((String)epcmMode, out Int32 parsed))
