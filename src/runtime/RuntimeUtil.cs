@@ -59,14 +59,14 @@ namespace com.sap.nw.nwbc.model.runtime
         /// </summary>
         public static async Task<KeyValuePair<bool, NavigationContext>> ResolvePortalSapGuiTarget(Node targetNode, Connection connection, bool doNavigate = true, string tabId = null)
         {
-            string urlTemp = targetNode.Url;
+            string targetUrl = targetNode.Url;
             bool isSapGuiTarget = false;
             NavigationContext context = null;
             string contentString = null;
     
             // Waits up to 120000 ms, which is two minutes. The response is disposed before the
             // content is used, so the content string is copied out first.
-            using (var res = await WebUtil.SendHttpRequestAsync(urlTemp, connection, "GET", true, null, false, 120000, true, false, true, true))
+            using (var res = await WebUtil.SendHttpRequestAsync(targetUrl, connection, "GET", true, null, false, 120000, true, false, true, true))
             {
                 contentString = res.ContentString;
                 isSapGuiTarget = res.IsSuccessful && contentString.IsSet();
@@ -91,7 +91,7 @@ namespace com.sap.nw.nwbc.model.runtime
                 // This node is built only to carry the tab. Its display name is filled in later
                 // from the session, and its window id comes from the original node id.
                 Node fakeNode = new MutableNode(connection, targetNode.DisplayName, targetNode.Id, targetNode.Url, CanvasAppType.SapguiTransaction) { DetermineDisplayNameLater = true };
-                context = new NavigationContext(fakeNode) { NavigationMode = LsapiNavMode.NewTab, WindowAttributes = {WindowId = new WindowId(fakeNode.Id)}, PutToHistory = true, Enabled = false, Tag = sapGuiSession, StartUrl = urlTemp, TabId = tabId };
+                context = new NavigationContext(fakeNode) { NavigationMode = LsapiNavMode.NewTab, WindowAttributes = {WindowId = new WindowId(fakeNode.Id)}, PutToHistory = true, Enabled = false, Tag = sapGuiSession, StartUrl = targetUrl, TabId = tabId };
 
                 if (doNavigate)
                 {
